@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Scene script for page P006; the overrides only defer to GameBase.
+/// </summary>
+public class P006Scene : GameBase
+{
+	protected override void SuperAwake()
+	{
+		base.SuperAwake();
+	}
+
+	protected override void SuperStart()
+	{
+		base.SuperStart();
+	}
+
+	protected override void OnFinishLoading()
+	{
+		base.OnFinishLoading();
+	}
+
+	protected override void SuperDestroy()
+	{
+		base.SuperDestroy();
+	}
+
+	protected override PageNumber GetPageNum()
+	{
+		return PageNumber.P006;
+	}
+}
