@@ -6,7 +6,7 @@ using UnityEngine;
 /// 所有公用工具类
 /// 尽量减少对外部的引用
 /// </summary>
-public class HfUtils
+public static class HfUtils
 {
     #region 物件操作
 
@@ -29,7 +29,7 @@ public class HfUtils
     /// <summary>
 	/// 查找一级子节点
 	/// </summary>
-	public static Transform GetChildByName(Transform parent, string name)
+	public static Transform GetChildByName(this Transform parent, string name)
     {
         // Checks direct children only, and returns the first exact, case-sensitive name match;
         // deeper descendants are never searched.
@@ -144,7 +144,7 @@ public class HfUtils
     /// <summary>
     /// 获取起始字符一样的所有子节点
     /// </summary>
-    public static List<Transform> GetChildrenByNameStartsWith(Transform parent, string startName)
+    public static List<Transform> GetChildrenByNameStartsWith(this Transform parent, string startName)
     {
         List<Transform> children = new List<Transform>();
         for (int index = 0; index < parent.childCount; index++)
@@ -191,7 +191,7 @@ public class HfUtils
     /// <summary>
     /// 判断穿过此点的物件是否存在此UI界面
     /// </summary>
-    public static bool IsPointInUIWidght(GameObject target, Vector3 worldPosition)
+    public static bool IsPointInUIWidght(this GameObject target, Vector3 worldPosition)
     {
         // Objects without a UIWidget simply return false rather than throwing.
         UIWidget widget = target.GetComponent<UIWidget>();
@@ -336,7 +336,7 @@ public class HfUtils
     /// <summary>
     /// 字符串中获取数值，Int版
     /// </summary>
-    public static int GetNumberIntFromString(string str)
+    public static int GetNumberIntFromString(this string str)
     {
         int result = 0;
         if (str != null && str != string.Empty)

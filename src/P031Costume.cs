@@ -166,7 +166,7 @@ public class P031Costume : PBase
         else
         {
 
-            // Without the purchase, only pieces that are FREE or unlocked through GETFREE are
+            // Without the purchase, only pieces that are NONE or unlocked through GETFREE are
             // candidates. IAP pieces are always skipped.
             Dictionary<string, List<int>> unlockedCostumeNumberDictionary = new Dictionary<string, List<int>>();
             for (int i = 0; i < 4; i++)
@@ -178,7 +178,7 @@ public class P031Costume : PBase
 
                     string itemLockKey = string.Format("31:candy_{0}:{1}", costumeTypeList[i], index);
                     CandyUtils.LockType lockType = CandyUtils.GetLockType(itemLockKey);
-                    if (lockType == CandyUtils.LockType.FREE)
+                    if (lockType == CandyUtils.LockType.NONE)
                     {
                         unlockedCostumeNumberList.Add(index);
                     }

@@ -13,7 +13,7 @@ public class P101Calender : PopupBoxBase
         script.Show(null, PopupMode.PopupByAnimation);
 
         Common.PlaySoundEffect("P101:sfx_08");
-        CalendarInfo info = Singleton<GameManager>.Instance.GetDayInfo();
+        GameManager.DayInfo info = Singleton<GameManager>.Instance.GetDayInfo();
         // Plays an extra sound when today is a bonus day.
         if (info.isBounsDay)
         {

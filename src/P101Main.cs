@@ -626,12 +626,12 @@ public class P101Main : PBase
         mNpcLayer.SetActive(isVisible);
 
         GameManager.DayInfo dayInfo = Singleton<GameManager>.Instance.GetDayInfo();
-        // -1 means no seat is dirty today. The junk at that seat shows only when dirtySitNum is
+        // -1 means no seat is dirty today. The junk at that seat shows only when dirtySitNo is
         // non-zero and the UI is visible.
         if (dayInfo.dirtySitNo != -1)
         {
             GameObject junk = WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("bgPanel"), "junk" + dayInfo.dirtySitNo);
-            junk.SetActive(dayInfo.dirtySitNum != 0 && isVisible);
+            junk.SetActive(dayInfo.dirtySitNo != 0 && isVisible);
         }
 
         // Each bubble shows only while the UI is visible and its number is the current one.

@@ -36,7 +36,7 @@ public class P101Npc : MonoBehaviour
 	public static P101Npc CreateNpc(GameManager.ModelInfo modelInfo)
 	{
 		// A None model has no prefab, so callers must handle a null result.
-		if (modelInfo.modelName == ModelName.None)
+		if (modelInfo.modelName == NpcBase.ModelName.None)
 		{
 			return null;
 		}
@@ -265,7 +265,7 @@ public class P101Npc : MonoBehaviour
 	{
 		// Changes state before the walk starts, so the completion callback can tell arrival (Sit)
 		// from departure (Out).
-		if (mModelInfo.modelState == GameManager.ModelState.Init)
+		if (mModelInfo.modelState == GameManager.ModelState.New)
 		{
 			mModelInfo.modelState = GameManager.ModelState.Sit;
 		}else if (mModelInfo.modelState == GameManager.ModelState.Finish)

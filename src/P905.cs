@@ -313,6 +313,7 @@ public class P905 : MainStepBase
             creamcakePos.gameObject.SetActive(true);
 
 
+            {
             // The full scale is saved before the cake is squashed to 80% of its height.
             // CakeRaiseUp tweens back to this saved scale, so the save must come first. For
             // example, a y of 1.0 drops to 0.8 and rises back to 1.0 over 3s.
@@ -327,6 +328,7 @@ public class P905 : MainStepBase
             Transform cake3 = HfUtils.GetChildByNameRecursion(creamcakePos, "CreamCakeLayer3");
             DataManagerShortcuts.SaveCurrentLocalScale(cake3.gameObject);
             cake3.localScale = new Vector3(cake3.localScale.x, cake3.localScale.y * 0.8f, cake3.localScale.z);
+            }
 
 
             if (!isDebug)

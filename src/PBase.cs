@@ -551,7 +551,7 @@ public abstract class PBase : MonoBehaviour
     void CheckGameLock()
     {
         var gameInfo = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo();
-        if (gameInfo.currentModuleNumber != PageNumber.P000)
+        if (gameInfo.currentModuleNumber != PageNumber.None)
         {
             // Only P915 and P916 of an active module check the pack lock. An unbought DollCake,
             // CupCake or Tart pack opens a mini store, and closing it runs this check again, so
@@ -599,7 +599,7 @@ public abstract class PBase : MonoBehaviour
             default:
                 var gameInfo = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo();
                 var modelInfo = Singleton<GameManager>.Instance.mCurrentModelInfo;
-                if (gameInfo.currentModuleNumber != PageNumber.P000 && modelInfo != null)
+                if (gameInfo.currentModuleNumber != PageNumber.None && modelInfo != null)
                 {
                     if (this.GetPageNum() == PageNumber.P901 || this.GetPageNum() == PageNumber.P915 || this.GetPageNum() == PageNumber.P916)
                     {
@@ -630,7 +630,7 @@ public abstract class PBase : MonoBehaviour
             default:
                 var gameInfo = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo();
                 var modelInfo = Singleton<GameManager>.Instance.mCurrentModelInfo;
-                if (gameInfo.currentModuleNumber != PageNumber.P000 && modelInfo != null)
+                if (gameInfo.currentModuleNumber != PageNumber.None && modelInfo != null)
                 {
                     if(this.GetPageNum() == PageNumber.P911)
                     {
@@ -670,7 +670,7 @@ public abstract class PBase : MonoBehaviour
     {
         var gameInfo = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo();
         var modelInfo = Singleton<GameManager>.Instance.mCurrentModelInfo;
-        if (gameInfo.currentModuleNumber != PageNumber.P000 && modelInfo != null)
+        if (gameInfo.currentModuleNumber != PageNumber.None && modelInfo != null)
         {
             // The event name embeds the numeric game number, e.g. a gameNumber value of 3 sends
             // "p003back".

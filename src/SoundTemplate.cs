@@ -603,7 +603,7 @@ public class SoundTemplate
             _SoundTemplate.Delay = 0f;
             _SoundTemplate.IsLoop = false;
             _SoundTemplate.MutexSoundID = "";
-            _SoundTemplate.MutexAndStopSoundID = "Candy_candy_openning1";
+            _SoundTemplate.MutexAndStopSoundID = "Candy:candy_openning1";
             _SoundTemplate.Volume = 1f;
             msData.Add(_SoundTemplate.key, _SoundTemplate);
             _SoundTemplate = new SoundTemplate();
@@ -614,7 +614,7 @@ public class SoundTemplate
             _SoundTemplate.Delay = 0f;
             _SoundTemplate.IsLoop = false;
             _SoundTemplate.MutexSoundID = "";
-            _SoundTemplate.MutexAndStopSoundID = "Candy_candy_openning2";
+            _SoundTemplate.MutexAndStopSoundID = "Candy:candy_openning2";
             _SoundTemplate.Volume = 1f;
             msData.Add(_SoundTemplate.key, _SoundTemplate);
             _SoundTemplate = new SoundTemplate();

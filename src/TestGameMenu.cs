@@ -248,9 +248,9 @@ public class TestGameMenu : PopupBoxBase
         if (pageGroup <= PageNumber.P006)
         {
             Singleton<GameManager>.Instance.SetMiniGameNumber(pageGroup);
-            // The int overload of Random.Range excludes its upper bound, so dfd itself is never
+            // The int overload of Random.Range excludes its upper bound, so Candy itself is never
             // chosen.
-            Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().npcName = (NpcBase.ModelName)UnityEngine.Random.Range((int)NpcBase.ModelName.fqq, (int)NpcBase.ModelName.dfd);
+            Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().npcName = (NpcBase.ModelName)UnityEngine.Random.Range((int)NpcBase.ModelName.Alien, (int)NpcBase.ModelName.Candy);
             Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().isBirthDay = UnityEngine.Random.Range(0, 2) == 0 ? false : true;
 
             var tempPageNum = Singleton<GameManager>.Instance.GetNextModule();

@@ -46,8 +46,8 @@ public class TestNpc : PBase {
             Destroy(currentModel);
         }
 
-        // The upper bound dfd is exclusive, so that model never appears here.
-        var str = NpcBase.GetModelNameStr((NpcBase.ModelName)Random.Range((int)NpcBase.ModelName.fqq, (int)NpcBase.ModelName.dfd));
+        // The upper bound Candy is exclusive, so that model never appears here.
+        var str = NpcBase.GetModelNameStr((NpcBase.ModelName)Random.Range((int)NpcBase.ModelName.Alien, (int)NpcBase.ModelName.Candy));
         currentModel = NGUITools.AddChild(GameObject.Find("Panel"), Resources.Load("Spine/npc/Perfabs/" + str) as GameObject);
         // Sets scale 100 and zero local position so the model shows at a visible size in the
         // centre of the panel.
