@@ -50,25 +50,24 @@ namespace DG.Tweening
 
         public static Sequence Sequence() { var s = new Sequence(); Register(s); return s; }
 
-        static TweenerCore<T1, T2, O> Make<T1, T2, O>(object target, float duration, Func<Action<float>> begin) where O : struct
+        // A tweener on target whose begin() captures the start value and returns the setter for an eased fraction.
+        internal static TweenerCore<T1, T2, O> New<T1, T2, O>(object target, float duration, Func<Action<float>> begin) where O : struct
         {
             var t = new TweenerCore<T1, T2, O> { target = target, duration = duration, begin = begin, ease = defaultEaseType };
             Register(t);
             return t;
         }
-        internal static TweenerCore<T1, T2, O> New<T1, T2, O>(object target, float duration, Func<Action<float>> begin) where O : struct
-            => Make<T1, T2, O>(target, duration, begin);
 
         public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-            => Make<float, float, FloatOptions>(null, duration, () => { float a = getter(); return f => setter(a + (endValue - a) * f); });
+            => New<float, float, FloatOptions>(null, duration, () => { float a = getter(); return f => setter(a + (endValue - a) * f); });
         public static TweenerCore<int, int, NoOptions> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
-            => Make<int, int, NoOptions>(null, duration, () => { int a = getter(); return f => setter((int)Math.Round(a + (endValue - a) * f)); });
+            => New<int, int, NoOptions>(null, duration, () => { int a = getter(); return f => setter((int)Math.Round(a + (endValue - a) * f)); });
         public static TweenerCore<Vector3, Vector3, VectorOptions> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-            => Make<Vector3, Vector3, VectorOptions>(null, duration, () => { Vector3 a = getter(); return f => setter(a + (endValue - a) * f); });
+            => New<Vector3, Vector3, VectorOptions>(null, duration, () => { Vector3 a = getter(); return f => setter(a + (endValue - a) * f); });
         public static TweenerCore<Color, Color, ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-            => Make<Color, Color, ColorOptions>(null, duration, () => { Color a = getter(); return f => setter(Lerp(a, endValue, f)); });
+            => New<Color, Color, ColorOptions>(null, duration, () => { Color a = getter(); return f => setter(Lerp(a, endValue, f)); });
         public static TweenerCore<Color, Color, ColorOptions> ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
-            => Make<Color, Color, ColorOptions>(null, duration, () => { Color a = getter(); return f => { Color c = getter(); c.a = a.a + (endValue - a.a) * f; setter(c); }; });
+            => New<Color, Color, ColorOptions>(null, duration, () => { Color a = getter(); return f => { Color c = getter(); c.a = a.a + (endValue - a.a) * f; setter(c); }; });
 
         internal static Color Lerp(Color a, Color b, float f) =>
             new Color(a.r + (b.r - a.r) * f, a.g + (b.g - a.g) * f, a.b + (b.b - a.b) * f, a.a + (b.a - a.a) * f);

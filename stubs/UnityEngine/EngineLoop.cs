@@ -23,8 +23,6 @@ namespace UnityEngine
             foreach (var mb in Engine.behaviours.ToArray())
                 if (!mb.started && mb.isActiveAndEnabled) { mb.started = true; Engine.Send(mb, "Start"); }
             foreach (var mb in Engine.behaviours.ToArray())
-                if (mb.started && mb.isActiveAndEnabled) { Engine.Bind(mb); if (mb.fixedUpdateFn != null) Engine.Call(mb.fixedUpdateFn); }
-            foreach (var mb in Engine.behaviours.ToArray())
                 if (mb.started && mb.isActiveAndEnabled) { Engine.Bind(mb); if (mb.updateFn != null) Engine.Call(mb.updateFn); }
             Engine.RunTimers();
             Engine.RunCoroutines(false);
@@ -107,16 +105,6 @@ namespace UnityEngine
             }
             catch (Exception e) { LogException(e); }
         }
-        internal static bool SendWithArg(MonoBehaviour mb, string message, object arg)
-        {
-            var m = arg != null ? FindMethod(mb.GetType(), message, 1) : null;
-            if (m == null) m = FindMethod(mb.GetType(), message, 0);
-            if (m == null && arg == null) m = FindMethod(mb.GetType(), message, 1);
-            if (m == null) return false;
-            try { Invoke(m, mb, m.GetParameters().Length == 1 ? new[] { arg } : null); }
-            catch (Exception e) { LogException(e); }
-            return true;
-        }
         static Action Fn(MonoBehaviour mb, string name)
         {
             var m = FindMethod(mb.GetType(), name, 0);
@@ -128,7 +116,7 @@ namespace UnityEngine
         {
             if (mb.fnsBound) return;
             mb.fnsBound = true;
-            mb.updateFn = Fn(mb, "Update"); mb.lateUpdateFn = Fn(mb, "LateUpdate"); mb.fixedUpdateFn = Fn(mb, "FixedUpdate");
+            mb.updateFn = Fn(mb, "Update"); mb.lateUpdateFn = Fn(mb, "LateUpdate");
         }
 
         internal static void Awaken(Component c)

@@ -10,12 +10,11 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool started;
-        internal Action updateFn, lateUpdateFn, fixedUpdateFn;
+        internal Action updateFn, lateUpdateFn;
         internal bool fnsBound;
 
-        internal void ResetForClone() { started = false; fnsBound = false; updateFn = lateUpdateFn = fixedUpdateFn = null; }
+        internal void ResetForClone() { started = false; fnsBound = false; updateFn = lateUpdateFn = null; }
 
-        public bool useGUILayout { get; set; } = true;
         public static void print(object message) => Debug.Log(message);
 
         public void Invoke(string methodName, float time) => Engine.timers.Add(new Engine.Timer { owner = this, method = methodName, due = Time.time + time, rate = -1f });
@@ -34,7 +33,6 @@ namespace UnityEngine
             var r = Engine.Invoke(m, this, value != null ? new[] { value } : null) as IEnumerator;
             return r == null ? null : StartCo(r, methodName);
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         Coroutine StartCo(IEnumerator routine, string methodName)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -74,44 +72,14 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     // Done once its scene load has been applied (see SceneManager); progress stops at 0.9 while
     // allowSceneActivation is false, as in Unity.
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-        internal void Finish() { isDone = true; progress = 1f; completed?.Invoke(this); }
+        internal void Finish() { isDone = true; progress = 1f; }
     }
 }

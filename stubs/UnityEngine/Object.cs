@@ -37,7 +37,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) { if (obj is not null && !obj.destroyed) Engine.pendingDestroy.Add((obj, Time.time + t)); }
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
-        public static void DestroyObject(Object obj, float t = 0f) => Destroy(obj, t);
 
         public static void DontDestroyOnLoad(Object target)
         {

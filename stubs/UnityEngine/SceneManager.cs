@@ -52,7 +52,6 @@ namespace UnityEngine.SceneManagement
                     foreach (var go in Engine.objects.ToArray())
                         if (!go.destroyed && go.transform.parentT == null && !go.keepOnLoad) Engine.DestroyNow(go);
                     activeName = name;
-                    Time.LevelLoaded();
                 }
                 if (SceneTable.TryGetValue(name, out var build) && build != null) Engine.Call(build);
                 op.Finish();
