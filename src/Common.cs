@@ -15,6 +15,7 @@ public static class Common
         public string clip;
         public float startTime;
         public float duration;
+        public float end;
     }
 
     private static readonly Dictionary<string, PlayingSound> sPlaying = new Dictionary<string, PlayingSound>();
@@ -66,11 +67,12 @@ public static class Common
         {
             return false;
         }
-        if (sound.duration > 0f)
+        // By key, not by clip: another key's play of the same clip does not make this key playing.
+        if (Time.time < sound.startTime || Time.time >= sound.end)
         {
-            return Time.time >= sound.startTime && Time.time < sound.startTime + sound.duration;
+            return false;
         }
-        return WJSound2D.IsEffectPlaying(sound.clip);
+        return sound.duration > 0f || WJSound2D.IsEffectPlaying(sound.clip);
     }
 
     /// <summary>
@@ -124,7 +126,8 @@ public static class Common
         {
             WJSound2D.PlayEffect(clip, loop, row.Volume * volume);
         }
-        sPlaying[row.key] = new PlayingSound() { clip = clip, startTime = Time.time, duration = row.Duration };
+        float length = row.Duration > 0f ? row.Duration : loop ? float.PositiveInfinity : WJSound2D.OneShotSeconds;
+        sPlaying[row.key] = new PlayingSound() { clip = clip, startTime = Time.time, duration = row.Duration, end = Time.time + length };
 
         if (onComplete != null && !loop)
         {

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -17,5 +20,37 @@ public class StartTests : EngineTest
         EngineLoop.Run(2.2f);
         Assert.Equal("P201_Home", SceneManager.GetActiveScene().name);
         Assert.True(logo == null);
+    }
+
+    [Fact]
+    public void FocusSchedulesRemindersAndLongAbsenceRunsStartupPromptsAgain()
+    {
+        Host.Start();
+        EngineLoop.Step();
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            EngineLoop.SendToAll("OnApplicationFocus", false);
+            EngineLoop.SendToAll("OnApplicationFocus", true);
+            EngineLoop.SendToAll("OnApplicationPause", true);
+            EngineLoop.SendToAll("OnApplicationPause", false);
+            Assert.Contains("AddCommonLocalNotifications", log.ToString());
+            Assert.Contains("ClearAllLocalNotifications", log.ToString());
+            Assert.DoesNotContain("CheckRatingOnStartup", log.ToString());
+
+            // Away for more than 90 seconds: the promotion data and the rating prompt run again.
+            EngineLoop.SendToAll("OnApplicationPause", true);
+            var app = UnityEngine.Object.FindObjectOfType<ApplicationScene>();
+            typeof(ApplicationScene).GetField("mEnterBackgroundTime", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(app, DateTime.Now.AddSeconds(-91));
+            EngineLoop.SendToAll("OnApplicationPause", false);
+            Assert.Contains("CheckRatingOnStartup", log.ToString());
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
     }
 }

@@ -40,6 +40,17 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Step(deltaTime);
         }
 
+        /// What the player sends every active script on focus and pause changes
+        /// (OnApplicationFocus, OnApplicationPause), with its one argument.
+        public static void SendToAll(string message, object arg)
+        {
+            foreach (var mb in Engine.behaviours.ToArray())
+            {
+                var m = mb.isActiveAndEnabled ? Engine.FindMethod(mb.GetType(), message, 1) : null;
+                if (m != null) Engine.Call(() => Engine.Invoke(m, mb, new[] { arg }));
+            }
+        }
+
         public static void Reset()
         {
             foreach (var go in Engine.objects.ToArray())

@@ -144,6 +144,7 @@ namespace UnityEngine
             {
                 var v = f.GetValue(c);
                 if (v == null) continue;
+                if (v is Delegate) { f.SetValue(c, null); continue; } // not serialized: a copy starts with no handlers
                 var nv = RemapValue(v, map);
                 if (!ReferenceEquals(nv, v)) f.SetValue(c, nv);
             }
