@@ -24,7 +24,9 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         EngineLoop.Reset();
+        LoadingScene.IsLoading = false;
         PlayerPrefs.DeleteAll();
+        UnityEngine.SceneManagement.SceneManager.SceneTable.Clear();
         Host.RegisterScenes();
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Application, Input, Screen, Resources, AssetBundle, LayerMask, Gizmos
-// and small helpers (the engine is not shipped here). No assets ship: Resources.Load answers null.
+// and small helpers (the engine is not shipped here). No assets ship: Resources.Load answers null
+// unless a test put an object it built in Resources.Table.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -107,9 +108,19 @@ namespace UnityEngine
 
     public class Resources
     {
-        public static Object Load(string path) => null;
-        public static Object Load(string path, Type systemTypeInstance) => null;
-        public static T Load<T>(string path) where T : Object => null;
+        /// No assets ship: a path answers null unless a test put there an object it built as the
+        /// project's asset holds it (a prefab: build it under an inactive holder). Cleared on Reset.
+        public static readonly Dictionary<string, Object> Table = new();
+        static Resources() { EngineLoop.Resetting += Table.Clear; }
+        public static Object Load(string path) => Table.TryGetValue(path, out var o) && o != null ? o : null;
+        /// A component type answers that component of the prefab.
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            Object o = Load(path);
+            if (o is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) o = go.GetComponent(systemTypeInstance);
+            return o != null && systemTypeInstance.IsInstanceOfType(o) ? o : null;
+        }
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object[] LoadAll(string path) => new Object[0];
         public static Object[] LoadAll(string path, Type systemTypeInstance) => new Object[0];
         public static T[] LoadAll<T>(string path) where T : Object => new T[0];
