@@ -6,51 +6,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Host;
+using static SceneKit;
 
 public class DessertTests : EngineTest
 {
-    // ---- building scenes and prefabs
-    static GameObject Node(GameObject parent, string name, params Type[] comps)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        foreach (var t in comps) go.AddComponent(t);
-        return go;
-    }
-
-    static GameObject sPrefabHolder;
-    /// A prefab at a Resources path, for the scene being built: under an inactive holder, so it is
-    /// not itself in the scene.
-    static GameObject Prefab(string path, Action<GameObject> build = null, params Type[] comps)
-    {
-        if (sPrefabHolder == null)
-        {
-            sPrefabHolder = new GameObject("prefabs");
-            sPrefabHolder.SetActive(false);
-        }
-        var go = Node(sPrefabHolder, path.Substring(path.LastIndexOf('/') + 1), comps);
-        build?.Invoke(go);
-        Resources.Table[path] = go;
-        return go;
-    }
-
-    /// What every page (PBase) loads and finds: cameras, the UI root with its anchors, the base
-    /// prefabs (snapshot, flash, watermark, menu, next button).
-    static GameObject PageBase()
-    {
-        sPrefabHolder = null;
-        Prefab("UI/Base/Perfabs/Snapshot", null, typeof(Snapshot));
-        Prefab("UI/Base/Perfabs/CaptureFlash", null, typeof(UISprite));
-        Prefab("UI/Base/Perfabs/SnapshotWaterMark", p => { Node(p, "WatermarkIcon", typeof(UISprite)); Node(p, "WatermarkAnc", typeof(UIAnchor)); });
-        Prefab("UI/Base/Perfabs/BackAndCamera", p => { Node(p, "Back", typeof(UIButton)); Node(p, "Camera", typeof(UIButton)); });
-        Prefab("UI/Base/Perfabs/NextBtn", p => Node(p, "Next", typeof(UIButton), typeof(BoxCollider2D)));
-        var cam = Node(null, "Main Camera", typeof(Camera), typeof(UICamera));
-        cam.tag = "MainCamera";
-        var root = Node(null, "UI Root", typeof(UIRoot));
-        foreach (var a in new[] { "Screen_Top", "Screen_Bottom", "Screen_TopRight", "Screen_TopLeft" }) Node(root, a, typeof(UIAnchor));
-        return root;
-    }
-
     static GameManager.MiniGameInfo NewGame(PageNumber game, PageNumber upTo)
     {
         GameManager gm = Singleton<GameManager>.Instance;
@@ -73,53 +33,53 @@ public class DessertTests : EngineTest
             GameObject root = PageBase();
             Prefab("UI/Game/Cake/CreamCake/Prefabs/Final_CreamCake", cake =>
             {
-                var layers = Node(cake, "CakeLayer", typeof(UIPanel));
+                var layers = Add(cake, "CakeLayer", typeof(UIPanel));
                 for (int i = 1; i <= 3; i++)
                 {
-                    var layer = Node(layers, "CreamCakeLayer" + i);
-                    for (int k = 1; k <= 4; k++) Node(layer, "cake" + k, typeof(UISprite), typeof(BoxCollider2D));
-                    Node(layer, "cream", typeof(UITexture));
+                    var layer = Add(layers, "CreamCakeLayer" + i);
+                    for (int k = 1; k <= 4; k++) Add(layer, "cake" + k, typeof(UISprite), typeof(BoxCollider2D));
+                    Add(layer, "cream", typeof(UITexture));
                 }
-                Node(cake, "PowderLayer");
-                Node(cake, "DecoLayer");
-                Node(cake, "decopos");
-                Node(cake, "dishshadow", typeof(UISprite));
+                Add(cake, "PowderLayer");
+                Add(cake, "DecoLayer");
+                Add(cake, "decopos");
+                Add(cake, "dishshadow", typeof(UISprite));
             }, typeof(CreamCake));
             Prefab("UI/Game/CakegameStep/P909_Deco/Prefabs/P909RotateScaleBox", null, typeof(P909RotateAndScaleBox));
-            Node(root, "dragOutPanel");
-            var deco = Node(root, "P909_DecoLayer", typeof(Animator));
+            Add(root, "dragOutPanel");
+            var deco = Add(root, "P909_DecoLayer", typeof(Animator));
             deco.SetActive(false);
-            var scroll = Node(deco, "scroll", typeof(UIScrollView));
+            var scroll = Add(deco, "scroll", typeof(UIScrollView));
             foreach (var (shelfName, kind, count) in new[] { ("candleshelf", "Candle", 15), ("fruitshelf", "Fruit", 15), ("othershelf", "Other", 18) })
             {
-                var shelf = Node(scroll, shelfName);
+                var shelf = Add(scroll, shelfName);
                 for (int i = 1; i <= count; i++)
                 {
                     var item = Locked(shelf, "item" + i, typeof(UISprite), typeof(BoxCollider2D), typeof(P909DragDropItem));
                     item.GetComponent<UISprite>().spriteName = "deco" + kind + i;
-                    Node(item, "new", typeof(UISprite));
-                    Node(Node(item, "level"), "num", typeof(UILabel));
+                    Add(item, "new", typeof(UISprite));
+                    Add(Add(item, "level"), "num", typeof(UILabel));
                 }
             }
-            foreach (var tag in new[] { "candleTag", "fruitTag", "otherTag" }) Node(deco, tag, typeof(BoxCollider2D));
+            foreach (var tag in new[] { "candleTag", "fruitTag", "otherTag" }) Add(deco, tag, typeof(BoxCollider2D));
             deco.AddComponent<P909Deco>();
             foreach (var name in new[] { "FinishLayer1", "FinishLayer2" })
             {
-                var layer = Node(root, name);
+                var layer = Add(root, name);
                 layer.SetActive(false);
-                Node(layer, "screenshot", typeof(UITexture));
-                var board = Node(layer, "board");
-                Node(board, "btnShare", typeof(NGUIEventDelegate));
-                Node(board, "btnPhoto", typeof(NGUIEventDelegate));
-                if (name == "FinishLayer2") Node(board, "recipeName", typeof(UILabel));
+                Add(layer, "screenshot", typeof(UITexture));
+                var board = Add(layer, "board");
+                Add(board, "btnShare", typeof(NGUIEventDelegate));
+                Add(board, "btnPhoto", typeof(NGUIEventDelegate));
+                if (name == "FinishLayer2") Add(board, "recipeName", typeof(UILabel));
                 layer.AddComponent<P910Finish>();
             }
-            var bg = Node(null, "bgPanel");
-            Node(bg, "cakePos");
-            Node(bg, "finalCakePos").transform.localPosition = new Vector3(0, -100, 0);
-            Node(bg, "dish", typeof(UISprite), typeof(BoxCollider2D));
-            Node(bg, "CaptureCamera", typeof(Camera), typeof(TransparentBackgroundScreenshotRecorder)).SetActive(false);
-            Node(null, "PBase", typeof(P001Scene));
+            var bg = Add(null, "bgPanel");
+            Add(bg, "cakePos");
+            Add(bg, "finalCakePos").transform.localPosition = new Vector3(0, -100, 0);
+            Add(bg, "dish", typeof(UISprite), typeof(BoxCollider2D));
+            Add(bg, "CaptureCamera", typeof(Camera), typeof(TransparentBackgroundScreenshotRecorder)).SetActive(false);
+            Add(null, "PBase", typeof(P001Scene));
         };
     }
 
@@ -241,35 +201,35 @@ public class DessertTests : EngineTest
                 for (int size = 1; size <= 3; size++)
                     foreach (var n in new[] { "cup" + i + "_" + size + "A", "cup" + i + "_" + size + "B", "shadow" + i + "_" + size })
                         atlas.spriteList.Add(new UISpriteData { name = n, width = 100, height = 100 });
-            var config = Node(null, "ConfigTable", typeof(ConfigTable_P903)).GetComponent<ConfigTable_P903>();
+            var config = Add(null, "ConfigTable", typeof(ConfigTable_P903)).GetComponent<ConfigTable_P903>();
             config.m_CreamCake = new ConfigTable_P903.Config { atlasPath = atlasPath, moldTypeCount = 3, boxCollider2DSize = new Vector2(100, 100), padding = new Vector2(20, 0) };
 
-            var bg = Node(null, "bgPanel");
-            var molds = Node(Node(bg, "shelf"), "Molds", typeof(UITable), typeof(CandyLib.ParallaxScroll));
+            var bg = Add(null, "bgPanel");
+            var molds = Add(Add(bg, "shelf"), "Molds", typeof(UITable), typeof(CandyLib.ParallaxScroll));
             for (int i = 1; i <= 3; i++)
             {
-                var mold = Node(molds, "mold" + i, typeof(UISprite), typeof(BoxCollider2D), typeof(EventListener_NGUI));
-                Node(mold, "moldup", typeof(UISprite));
-                Node(mold, "shadow", typeof(UISprite));
+                var mold = Add(molds, "mold" + i, typeof(UISprite), typeof(BoxCollider2D), typeof(EventListener_NGUI));
+                Add(mold, "moldup", typeof(UISprite));
+                Add(mold, "shadow", typeof(UISprite));
             }
-            Node(bg, "Screen_Left");
-            Node(bg, "Screen_Right").transform.localPosition = new Vector3(1, 0, 0);
-            var dish = Node(bg, "creamcakePos");
+            Add(bg, "Screen_Left");
+            Add(bg, "Screen_Right").transform.localPosition = new Vector3(1, 0, 0);
+            var dish = Add(bg, "creamcakePos");
             for (int i = 1; i <= 3; i++)
             {
-                var slot = Node(dish, "mold" + i, typeof(UISprite));
-                Node(slot, "moldup", typeof(UISprite));
+                var slot = Add(dish, "mold" + i, typeof(UISprite));
+                Add(slot, "moldup", typeof(UISprite));
                 slot.SetActive(false);
             }
-            var anim = Node(bg, "Scene", typeof(Animator));
+            var anim = Add(bg, "Scene", typeof(Animator));
             anim.SetActive(false);
             anim.AddComponent<AnimationEventCallback_P903>().m_MoldsLayer = molds;
             anim.SetActive(true);
 
-            var page = Node(null, "PBase");
+            var page = Add(null, "PBase");
             page.SetActive(false);
             var step = page.AddComponent<P903>();
-            step.m_MoldsLayer = molds; step.m_Background = Node(bg, "background");
+            step.m_MoldsLayer = molds; step.m_Background = Add(bg, "background");
             step.m_Screen_Left = GameObject.Find("bgPanel/Screen_Left"); step.m_Screen_Right = GameObject.Find("bgPanel/Screen_Right");
             step.m_SceneAnimator = anim.GetComponent<Animator>(); step.m_ConfigTable = config;
             var callback = page.AddComponent<Callback_Molds_P903>();
@@ -320,9 +280,9 @@ public class DessertTests : EngineTest
 
     static GameObject Locked(GameObject parent, string name, params Type[] comps)
     {
-        var go = Node(parent, name);
-        Node(go, "Lock");
-        Node(go, "GetFree");
+        var go = Add(parent, name);
+        Add(go, "Lock");
+        Add(go, "GetFree");
         foreach (var t in comps) go.AddComponent(t);
         go.AddComponent<LockObject>();
         return go;
@@ -333,8 +293,8 @@ public class DessertTests : EngineTest
         SceneManager.SceneTable["P901_SeparateEgg"] = () =>
         {
             GameObject root = PageBase();
-            Node(root.transform.Find("Screen_Top").gameObject, "progress", typeof(UISprite));
-            var tools = Node(root, "SelectTool", typeof(Animator));
+            Add(root.transform.Find("Screen_Top").gameObject, "progress", typeof(UISprite));
+            var tools = Add(root, "SelectTool", typeof(Animator));
             Locked(tools, "icon_borad1Layer");
             Locked(tools, "icon_borad2Layer");
             Prefab("UI/Tip/FingerMoveTip", null, typeof(FingerMoveTip));
@@ -346,28 +306,28 @@ public class DessertTests : EngineTest
                 main.startLifetime = 1f;
             }
 
-            var bg = Node(null, "bgPanel", typeof(Animator), typeof(P901Event));
-            var bowlLayer = Node(bg, "bowlLayer");
-            Node(bowlLayer, "eggDragLayer", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-            var bowl = Node(bowlLayer, "bowl", typeof(BoxCollider2D));
-            Node(bowl, "eggPos1");
-            Node(bowl, "eggPos2");
-            Node(bowlLayer, "P901_StirEffect", typeof(ParticleSystem), typeof(Renderer));
-            var eggdish = Node(Node(bg, "eggdishLayer"), "eggdish");
-            for (int i = 1; i <= 2; i++) Node(eggdish, "egg" + i, typeof(MeshRenderer), typeof(Spine.Unity.SkeletonAnimation));
-            Node(Node(bg, "dividerLayer"), "divider");
-            foreach (var n in new[] { "dividerTip", "correctSmallPos", "blender1", "blender2up", "blender2Btn", "flour", "eggCup", "sugar" }) Node(bg, n);
-            Node(bg, "colorFlourPos").transform.position = new Vector3(0, 0.3f, 0);
-            var shelf = Node(bg, "shelfLayer");
+            var bg = Add(null, "bgPanel", typeof(Animator), typeof(P901Event));
+            var bowlLayer = Add(bg, "bowlLayer");
+            Add(bowlLayer, "eggDragLayer", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            var bowl = Add(bowlLayer, "bowl", typeof(BoxCollider2D));
+            Add(bowl, "eggPos1");
+            Add(bowl, "eggPos2");
+            Add(bowlLayer, "P901_StirEffect", typeof(ParticleSystem), typeof(Renderer));
+            var eggdish = Add(Add(bg, "eggdishLayer"), "eggdish");
+            for (int i = 1; i <= 2; i++) Add(eggdish, "egg" + i, typeof(MeshRenderer), typeof(Spine.Unity.SkeletonAnimation));
+            Add(Add(bg, "dividerLayer"), "divider");
+            foreach (var n in new[] { "dividerTip", "correctSmallPos", "blender1", "blender2up", "blender2Btn", "flour", "eggCup", "sugar" }) Add(bg, n);
+            Add(bg, "colorFlourPos").transform.position = new Vector3(0, 0.3f, 0);
+            var shelf = Add(bg, "shelfLayer");
             shelf.transform.position = new Vector3(0, -0.8f, 0);
             for (int i = 1; i <= 8; i++)
             {
                 var flour = Locked(shelf, "colorpour0" + i, typeof(UISprite), typeof(BoxCollider2D));
                 flour.transform.localPosition = new Vector3(-0.9f + 0.2f * i, 0, 0);
-                Node(flour, "particlePos");
+                Add(flour, "particlePos");
             }
-            Node(null, "dragPanel");
-            Node(null, "StepBase", typeof(P901SepareteEgg));
+            Add(null, "dragPanel");
+            Add(null, "StepBase", typeof(P901SepareteEgg));
         };
     }
 
@@ -406,52 +366,52 @@ public class DessertTests : EngineTest
         SceneManager.SceneTable["P911_Eating"] = () =>
         {
             GameObject root = PageBase();
-            var hearts = Node(root, "LevelUILayer");
+            var hearts = Add(root, "LevelUILayer");
             hearts.SetActive(false);
             foreach (var n in new[] { "icon", "progress", "num", "star", "bonus", "levelboard" })
-                Node(hearts, n, n == "num" ? typeof(UILabel) : typeof(UISprite));
-            Node(hearts, "P911_levelup", typeof(ParticleSystem), typeof(Renderer));
+                Add(hearts, n, n == "num" ? typeof(UILabel) : typeof(UISprite));
+            Add(hearts, "P911_levelup", typeof(ParticleSystem), typeof(Renderer));
             hearts.AddComponent<LevelUI>();
             Prefab("UI/Game/Cake/CreamCake/Prefabs/Eating_CreamCake", cake =>
             {
-                var layers = Node(cake, "CakeLayer", typeof(UIPanel));
+                var layers = Add(cake, "CakeLayer", typeof(UIPanel));
                 layers.GetComponent<UIPanel>().clipOffset = new Vector2(0, 450);
                 for (int i = 1; i <= 3; i++)
                 {
-                    var layer = Node(layers, "CreamCakeLayer" + i);
-                    for (int k = 1; k <= 4; k++) Node(layer, "cake" + k, typeof(UISprite));
-                    Node(layer, "cream", typeof(UITexture));
+                    var layer = Add(layers, "CreamCakeLayer" + i);
+                    for (int k = 1; k <= 4; k++) Add(layer, "cake" + k, typeof(UISprite));
+                    Add(layer, "cream", typeof(UITexture));
                 }
-                Node(cake, "PowderLayer");
-                Node(cake, "DecoLayer");
-                Node(cake, "decopos");
+                Add(cake, "PowderLayer");
+                Add(cake, "DecoLayer");
+                Add(cake, "decopos");
             }, typeof(CreamCake));
-            Prefab("Spine/npc/Perfabs/alienAnimation", npc => Node(npc, "bubble01"), typeof(Spine.Unity.SkeletonAnimation), typeof(MeshRenderer));
-            Prefab("UI/Game/P101_MainUI/Prefabs/eatingbubble", b => { Node(b, "icon", typeof(UISprite)); Node(b, "correct"); }, typeof(Animator));
+            Prefab("Spine/npc/Perfabs/alienAnimation", npc => Add(npc, "bubble01"), typeof(Spine.Unity.SkeletonAnimation), typeof(MeshRenderer));
+            Prefab("UI/Game/P101_MainUI/Prefabs/eatingbubble", b => { Add(b, "icon", typeof(UISprite)); Add(b, "correct"); }, typeof(Animator));
             Prefab("UI/Game/CakegameStep/P911_Eating/Prefabs/CreamCakeEffect", e =>
             {
-                foreach (var n in new[] { "effect1", "effect2", "effect3", "cake1", "cake2" }) Node(e, n, typeof(UISprite));
-                Node(e, "partcleLayer");
+                foreach (var n in new[] { "effect1", "effect2", "effect3", "cake1", "cake2" }) Add(e, n, typeof(UISprite));
+                Add(e, "partcleLayer");
             }, typeof(Animator));
             Prefab("UI/Tip/FingerClickTip", null, typeof(FingerClickTip), typeof(MeshRenderer));
             foreach (var n in new[] { "Particles/P911_creamcake1", "Particles/heartfly" }) Prefab(n, null, typeof(ParticleSystem), typeof(Renderer));
 
-            var front = Node(null, "frontLayer");
-            Node(front, "table", typeof(UISprite));
-            Node(front, "EatCollider", typeof(BoxCollider2D));
-            Node(front, "cakeFinalPos");
-            var bg = Node(null, "bgPanel");
-            Node(bg, "chair", typeof(UISprite));
-            Node(bg, "effectLayer");
-            var shelf = Node(bg, "bg");
-            foreach (var n in new[] { "creamcake", "macaron", "dollcake", "cakeroll", "cupcake", "tart" }) Node(shelf, n, typeof(UISprite));
-            var middle = Node(null, "middleLayer");
-            Node(middle, "candyEndPos").transform.position = new Vector3(0.5f, 0, 0);
-            Node(middle, "alien");
-            var candy = Node(middle, "candy", typeof(Spine.Unity.SkeletonAnimation));
-            var page = Node(null, "PBase");
+            var front = Add(null, "frontLayer");
+            Add(front, "table", typeof(UISprite));
+            Add(front, "EatCollider", typeof(BoxCollider2D));
+            Add(front, "cakeFinalPos");
+            var bg = Add(null, "bgPanel");
+            Add(bg, "chair", typeof(UISprite));
+            Add(bg, "effectLayer");
+            var shelf = Add(bg, "bg");
+            foreach (var n in new[] { "creamcake", "macaron", "dollcake", "cakeroll", "cupcake", "tart" }) Add(shelf, n, typeof(UISprite));
+            var middle = Add(null, "middleLayer");
+            Add(middle, "candyEndPos").transform.position = new Vector3(0.5f, 0, 0);
+            Add(middle, "alien");
+            var candy = Add(middle, "candy", typeof(Spine.Unity.SkeletonAnimation));
+            var page = Add(null, "PBase");
             page.SetActive(false);
-            page.AddComponent<P911Eating>().mCandyDishGo = Node(candy, "dish");
+            page.AddComponent<P911Eating>().mCandyDishGo = Add(candy, "dish");
             page.SetActive(true);
         };
     }

@@ -30,18 +30,7 @@ static class ShopKit
         return t.gameObject;
     }
 
-    static GameObject sHolder;
-    /// A prefab: built under an inactive holder kept across loads, put where Resources.Load finds it.
-    public static GameObject Prefab(string path, Action<GameObject> build, params Type[] comps)
-    {
-        if (sHolder == null) { sHolder = new GameObject("prefabs"); sHolder.SetActive(false); UnityEngine.Object.DontDestroyOnLoad(sHolder); }
-        var root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-        root.transform.SetParent(sHolder.transform, false);
-        build?.Invoke(root);
-        foreach (Type ty in comps) root.AddComponent(ty);
-        Resources.Table[path] = root;
-        return root;
-    }
+    public static GameObject Prefab(string path, Action<GameObject> build, params Type[] comps) => SceneKit.Prefab(path, build, comps);
 
     /// What every page's PBase instantiates, and the customers' Spine prefabs (the loading scenes are the host's).
     public static void Common()
@@ -72,7 +61,7 @@ static class ShopKit
     /// The page script on the object named PBase, added last as the scene awakens it.
     public static T Page<T>() where T : Component => new GameObject("PBase").AddComponent<T>();
 
-    public static void Click(GameObject go) => UICamera.Notify(go, "OnClick", null);
+    public static void Click(GameObject go) => SceneKit.Click(go);
 }
 
 public class ShopDayTests : EngineTest

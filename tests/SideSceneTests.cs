@@ -7,53 +7,17 @@ using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Host;
+using static SceneKit;
 
 public class SideSceneTests : EngineTest
 {
-    static GameObject Node(GameObject parent, string name, params Type[] comps)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        foreach (var t in comps) go.AddComponent(t);
-        return go;
-    }
-
-    static GameObject sPrefabs;
-    /// A prefab at a Resources path: built under an inactive holder, so it is not in the scene.
-    static GameObject Prefab(string path, Action<GameObject> build = null, params Type[] comps)
-    {
-        if (sPrefabs == null)
-        {
-            sPrefabs = new GameObject("prefabs");
-            sPrefabs.SetActive(false);
-        }
-        var go = Node(sPrefabs, path.Substring(path.LastIndexOf('/') + 1), comps);
-        build?.Invoke(go);
-        Resources.Table[path] = go;
-        return go;
-    }
-
-    /// What every page (PBase) loads and finds: cameras, the UI root and its anchors, the base prefabs.
-    static GameObject PageBase()
-    {
-        sPrefabs = null;
-        Prefab("UI/Base/Perfabs/Snapshot", null, typeof(Snapshot));
-        Prefab("UI/Base/Perfabs/CaptureFlash", null, typeof(UISprite));
-        Prefab("UI/Base/Perfabs/SnapshotWaterMark", p => { Node(p, "WatermarkIcon", typeof(UISprite)); Node(p, "WatermarkAnc", typeof(UIAnchor)); });
-        Prefab("UI/Base/Perfabs/BackAndCamera", p => { Node(p, "Back", typeof(UIButton)); Node(p, "Camera", typeof(UIButton)); });
-        Prefab("UI/Base/Perfabs/NextBtn", p => Node(p, "Next", typeof(UIButton), typeof(BoxCollider2D)));
-        Node(null, "Main Camera", typeof(Camera), typeof(UICamera)).tag = "MainCamera";
-        var root = Node(null, "UI Root", typeof(UIRoot));
-        foreach (var a in new[] { "Screen_Top", "Screen_Bottom", "Screen_TopRight", "Screen_TopLeft" }) Node(root, a, typeof(UIAnchor));
-        return root;
-    }
-
     /// A lockable list item: its lock and get-free marks, level badge, "new" tag and check mark.
     static GameObject Item(GameObject parent, string name, params Type[] comps)
     {
-        var go = Node(parent, name);
-        foreach (var n in new[] { "Lock", "GetFree", "new", "correct" }) Node(go, n, typeof(UISprite));
-        Node(Node(go, "level"), "num", typeof(UILabel));
+        var go = Add(parent, name);
+        foreach (var n in new[] { "Lock", "GetFree", "new", "correct" }) Add(go, n, typeof(UISprite));
+        Add(Add(go, "level"), "num", typeof(UILabel));
         go.transform.Find("correct").gameObject.SetActive(false);
         foreach (var t in comps) go.AddComponent(t);
         go.AddComponent<LockObject>();
@@ -70,28 +34,28 @@ public class SideSceneTests : EngineTest
         SceneManager.SceneTable[Singleton<GameManager>.Instance.GetSceneName(PageNumber.P031)] = () =>
         {
             GameObject root = PageBase();
-            Node(root.transform.Find("Screen_TopLeft").gameObject, "Random", typeof(UIButton));
-            var bg = Node(null, "bgPanel");
+            Add(root.transform.Find("Screen_TopLeft").gameObject, "Random", typeof(UIButton));
+            var bg = Add(null, "bgPanel");
             bg.SetActive(false); // the scene's serialized fields are set before anything wakes
-            var frameLeft = Node(Node(bg, "frameLayer"), "frameLeft", typeof(Animator), typeof(P031Event));
+            var frameLeft = Add(Add(bg, "frameLayer"), "frameLeft", typeof(Animator), typeof(P031Event));
             frameLeft.GetComponent<Animator>().Play("idle");
-            Node(frameLeft, "close", typeof(UISprite), typeof(BoxCollider2D));
+            Add(frameLeft, "close", typeof(UISprite), typeof(BoxCollider2D));
             for (int i = 1; i <= 9; i++) Item(frameLeft, "icon" + i, typeof(UISprite), typeof(UIButton), typeof(BoxCollider2D), typeof(P031DragDropIcon)).GetComponent<P031DragDropIcon>().cloneOnDrag = true;
-            foreach (var type in new[] { "cloth", "item", "hat", "head" }) Node(bg, type, typeof(UISprite), typeof(UIButton), typeof(BoxCollider2D));
+            foreach (var type in new[] { "cloth", "item", "hat", "head" }) Add(bg, type, typeof(UISprite), typeof(UIButton), typeof(BoxCollider2D));
 
             // The character: a Spine skeleton whose item slot has items 1 to 3 (none at setup).
             var data = new SkeletonDataAsset();
             SkeletonData sd = data.GetSkeletonData(false);
             sd.Slots.Add(new SlotData(0, "item01"));
             foreach (int n in new[] { 1, 2, 3 }) sd.DefaultSkin.SetAttachment(0, "clothes/item01/item0" + n + "_item01", new RegionAttachment("item0" + n));
-            var candy = Node(Node(bg, "candyLayer", typeof(UIWidget)), "candy", typeof(Animator), typeof(BoxCollider2D));
+            var candy = Add(Add(bg, "candyLayer", typeof(UIWidget)), "candy", typeof(Animator), typeof(BoxCollider2D));
             candy.GetComponent<BoxCollider2D>().size = new Vector2(2, 4);
             candy.AddComponent<SkeletonAnimation>().skeletonDataAsset = data;
             candy.AddComponent<CandyModel>();
             candy.GetComponent<Animator>().Play("idle");
-            Node(candy, "happyParticle", typeof(ParticleSystem));
+            Add(candy, "happyParticle", typeof(ParticleSystem));
             bg.SetActive(true);
-            Node(null, "PBase", typeof(P031Costume));
+            Add(null, "PBase", typeof(P031Costume));
         };
     }
 
@@ -172,21 +136,21 @@ public class SideSceneTests : EngineTest
             Prefab("UI/Game/P009_Poster/Perfabs/P009RotateScaleBox", null, typeof(P009RotateAndScaleBox));
             Prefab("UI/Game/P101_MainUI/Prefabs/NoticeBoard_needLevel", p =>
             {
-                Node(p, "OK", typeof(BoxCollider2D));
-                Node(p, "@notice:needlevel", typeof(UILabel)).GetComponent<UILabel>().text = "Level {0}";
+                Add(p, "OK", typeof(BoxCollider2D));
+                Add(p, "@notice:needlevel", typeof(UILabel)).GetComponent<UILabel>().text = "Level {0}";
             }, typeof(NeedLevelBoard));
-            var bg = Node(null, "bgPanel", typeof(Animator));
-            var make = Node(bg, "makeLayer", typeof(Animator));
-            var photo = Node(make, "photobg", typeof(UISprite), typeof(BoxCollider2D));
+            var bg = Add(null, "bgPanel", typeof(Animator));
+            var make = Add(bg, "makeLayer", typeof(Animator));
+            var photo = Add(make, "photobg", typeof(UISprite), typeof(BoxCollider2D));
             photo.GetComponent<BoxCollider2D>().size = new Vector2(718, 540);
-            Node(make, "cakePos", typeof(UI2DSprite), typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().enabled = false;
-            Node(make, "frame", typeof(UISprite)).SetActive(false);
-            Node(make, "pasterLayer");
-            var right = Node(bg, "Screen_Right");
+            Add(make, "cakePos", typeof(UI2DSprite), typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().enabled = false;
+            Add(make, "frame", typeof(UISprite)).SetActive(false);
+            Add(make, "pasterLayer");
+            var right = Add(bg, "Screen_Right");
             // The four lists: every item can be tapped or dragged onto the photo.
             void List(string layer, string item, int count, params Type[] comps)
             {
-                var scroll = Node(Node(right, layer), "scroll", typeof(UIScrollView), typeof(UITable));
+                var scroll = Add(Add(right, layer), "scroll", typeof(UIScrollView), typeof(UITable));
                 for (int i = 1; i <= count; i++)
                 {
                     var go = Item(scroll, item + i, comps);
@@ -200,14 +164,14 @@ public class SideSceneTests : EngineTest
             List("cakeLayer", "cake", 1, typeof(UI2DSprite));
             List("frameLayer", "frame", 6, typeof(UISprite));
             List("pasterLayer", "paster", 17, typeof(UISprite));
-            var bottle = Node(bg, "bottle", typeof(UISprite), typeof(BoxCollider2D));
-            Node(bottle, "collision");
-            Node(bottle, "P009_bottle", typeof(ParticleSystem));
-            Node(bg, "particleCollide", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(2000, 2000);
-            Node(bg, "particlePanel");
-            Node(bg, "dragDropPanel");
-            Node(bg, "CaptureCamera", typeof(Camera), typeof(TransparentBackgroundScreenshotRecorder)).SetActive(false);
-            Node(null, "PBase", typeof(P009Paster));
+            var bottle = Add(bg, "bottle", typeof(UISprite), typeof(BoxCollider2D));
+            Add(bottle, "collision");
+            Add(bottle, "P009_bottle", typeof(ParticleSystem));
+            Add(bg, "particleCollide", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(2000, 2000);
+            Add(bg, "particlePanel");
+            Add(bg, "dragDropPanel");
+            Add(bg, "CaptureCamera", typeof(Camera), typeof(TransparentBackgroundScreenshotRecorder)).SetActive(false);
+            Add(null, "PBase", typeof(P009Paster));
             bg.AddComponent<P009Event>(); // the animation events' receiver finds PBase when it wakes
         };
     }
@@ -326,11 +290,11 @@ public class SideSceneTests : EngineTest
         {
             PageBase();
             GameObject.Find("Main Camera").GetComponent<Camera>().orthographicSize = 384; // world units are pixels here
-            var bg = Node(null, "bgPanel");
-            var scene = Node(bg, "scene", typeof(Animator));
+            var bg = Add(null, "bgPanel");
+            var scene = Add(bg, "scene", typeof(Animator));
             GameObject Box(GameObject parent, string name, float x, float y, params Type[] comps)
             {
-                var go = Node(parent, name, comps);
+                var go = Add(parent, name, comps);
                 go.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
                 go.transform.localPosition = new Vector3(x, y, 0);
                 return go;
@@ -338,32 +302,32 @@ public class SideSceneTests : EngineTest
             // Three table layouts (one is picked at random), each with its plates, rubbish and stains.
             for (int d = 1; d <= 3; d++)
             {
-                var desk = Node(scene, "clearUp" + d);
+                var desk = Add(scene, "clearUp" + d);
                 desk.SetActive(false);
                 for (int t = 1; t <= 3; t++)
                 {
-                    var type = Node(desk, "type" + t);
+                    var type = Add(desk, "type" + t);
                     for (int i = 1; i <= 4; i++) Box(type, "pos" + i, -300, 200 - 100 * i, typeof(UISprite));
                 }
                 foreach (var rubbish in new[] { "bumf", "crumbs" })
                 {
-                    var group = Node(desk, rubbish);
+                    var group = Add(desk, rubbish);
                     for (int i = 1; i <= 2; i++) Box(group, rubbish + i, -100, -100 * i, typeof(UISprite));
                 }
-                var stains = Node(desk, "stain");
-                for (int i = 1; i <= 3; i++) Node(stains, "stain" + i, typeof(UITexture), typeof(Painting));
+                var stains = Add(desk, "stain");
+                for (int i = 1; i <= 3; i++) Add(stains, "stain" + i, typeof(UITexture), typeof(Painting));
             }
             var plate = Box(scene, "greenPlate", 300, 0);
             plate.GetComponent<BoxCollider2D>().size = new Vector2(300, 500);
             for (int t = 1; t <= 3; t++)
             {
-                var pos = Node(plate, "typePos" + t);
+                var pos = Add(plate, "typePos" + t);
                 for (int i = 1; i <= 4; i++) Box(pos, "pos" + i, 0, 200 - 100 * i, typeof(UISprite));
             }
-            var trash = Node(scene, "trash");
+            var trash = Add(scene, "trash");
             Box(trash, "trash2", 0, -300, typeof(UISprite));
             var duster = Box(scene, "duster", 0, 300, typeof(UISprite));
-            var page = Node(null, "PBase");
+            var page = Add(null, "PBase");
             page.SetActive(false);
             var p008 = page.AddComponent<P008>();
             p008.m_SceneAnimtor = scene.GetComponent<Animator>();
@@ -427,21 +391,21 @@ public class SideSceneTests : EngineTest
         {
             GameObject root = PageBase();
             Prefab("UI/Game/P009_Poster/paster", null, typeof(UIAtlas));
-            var bg = Node(null, "bgPanel");
-            Node(bg, "bg", typeof(UI2DSprite));
-            Node(bg, "roof", typeof(UI2DSprite));
-            Node(bg, "clipPanel", typeof(UIPanel)).transform.localPosition = new Vector3(0, 100, 0);
-            Node(bg, "colider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(600, 400);
-            foreach (var cake in new[] { "creamcake", "macaron", "dollcake", "cakeroll", "cupcake", "tart" }) Node(bg, cake, typeof(UISprite));
-            var tray = Node(root, "pasterUI", typeof(Animator));
-            var scroll = Node(tray, "scroll", typeof(UIScrollView));
+            var bg = Add(null, "bgPanel");
+            Add(bg, "bg", typeof(UI2DSprite));
+            Add(bg, "roof", typeof(UI2DSprite));
+            Add(bg, "clipPanel", typeof(UIPanel)).transform.localPosition = new Vector3(0, 100, 0);
+            Add(bg, "colider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(600, 400);
+            foreach (var cake in new[] { "creamcake", "macaron", "dollcake", "cakeroll", "cupcake", "tart" }) Add(bg, cake, typeof(UISprite));
+            var tray = Add(root, "pasterUI", typeof(Animator));
+            var scroll = Add(tray, "scroll", typeof(UIScrollView));
             for (int i = 1; i <= 17; i++)
             {
                 var item = Item(scroll, "paster" + i, typeof(UISprite), typeof(UIDragScrollView), typeof(UIButtonScale), typeof(BoxCollider2D));
                 item.GetComponent<UISprite>().spriteName = "paster" + i;
                 item.transform.localPosition = new Vector3(-300, 100 * i, 0);
             }
-            var page = Node(null, "PBase");
+            var page = Add(null, "PBase");
             page.SetActive(false);
             var p010 = page.AddComponent<P010>();
             p010.m_BgPanle = bg;
