@@ -11,20 +11,6 @@ using static SceneKit;
 
 public class DessertTests : EngineTest
 {
-    static GameManager.MiniGameInfo NewGame(PageNumber game, PageNumber upTo)
-    {
-        GameManager gm = Singleton<GameManager>.Instance;
-        gm.SetMiniGameNumber(game);
-        while (gm.GetNextModule() != upTo) { }
-        return gm.GetCurrentMiniGameInfo();
-    }
-
-    static void LoadAndRun(string scene, float seconds)
-    {
-        SceneManager.LoadScene(scene);
-        EngineLoop.Run(seconds);
-    }
-
     // ---- the cream cake scene (P001): photo at P910, recipe unlock, next module P911
     static void RegisterCreamCakeScene()
     {

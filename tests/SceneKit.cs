@@ -2,6 +2,7 @@
 // page (PBase) loads and finds. Scene objects are made with Host.Add, as the host's scenes are.
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 static class SceneKit
 {
@@ -29,6 +30,21 @@ static class SceneKit
         var root = Host.Add(null, "UI Root", typeof(UIRoot));
         foreach (var a in new[] { "Screen_Top", "Screen_Bottom", "Screen_TopRight", "Screen_TopLeft" }) Host.Add(root, a, typeof(UIAnchor));
         return root;
+    }
+
+    /// A new game of the given dessert, its modules passed up to the one named.
+    public static GameManager.MiniGameInfo NewGame(PageNumber game, PageNumber upTo)
+    {
+        GameManager gm = Singleton<GameManager>.Instance;
+        gm.SetMiniGameNumber(game);
+        while (gm.GetNextModule() != upTo) { }
+        return gm.GetCurrentMiniGameInfo();
+    }
+
+    public static void LoadAndRun(string scene, float seconds)
+    {
+        SceneManager.LoadScene(scene);
+        EngineLoop.Run(seconds);
     }
 
     public static void Click(GameObject go) => UICamera.Notify(go, "OnClick", null);
