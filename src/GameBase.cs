@@ -712,7 +712,7 @@ public abstract class GameBase : PBase
                                 shape = 7;
                             }
 
-                            bool ret = MatchP006(ref gameInfo, flour, jam, shape);
+                            bool ret = MatchP006(ref gameInfo, flour, shape, jam);
                             if (ret)
                             {
                                 CakeBase.UnlockDefaultRecipe(name, i);

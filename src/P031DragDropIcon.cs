@@ -82,7 +82,7 @@ public class P031DragDropIcon : UIDragDropItem
         if (candyCollide.OverlapPoint(UICamera.mainCamera.ScreenToWorldPoint(UICamera.currentTouch.pos)))
         {
             // change candy
-            p031Script.ChangeClothByIcon(gameObject.name.Replace("(Clone)", string.Empty)); // a drag copy is named "iconN(Clone)"
+            p031Script.ChangeClothByIcon(gameObject.name);  
         }
         else
         {

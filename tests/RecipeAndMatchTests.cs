@@ -176,7 +176,7 @@ public class RecipeAndMatchTests : EngineTest
         Assert.Equal(3, day.judgesName.Distinct().Count());
         Assert.Equal("commonGames0" + (int)day.matchGameNumber, GameObject.Find("bgPanel").transform.Find("cakeicon1").GetComponent<UISprite>().spriteName);
 
-        GameObject next = GameObject.Find("UI Root/Screen_TopRight/NextBtn(Clone)/Next");
+        GameObject next = GameObject.Find("UI Root/Screen_TopRight/NextBtn/Next");
         ShopKit.Click(next);
         GameManager.MiniGameInfo game = gm.GetCurrentMiniGameInfo();
         Assert.Equal(day.matchGameNumber, game.gameNumber);

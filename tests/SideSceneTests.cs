@@ -179,7 +179,7 @@ public class SideSceneTests : EngineTest
     static void Next()
     {
         EngineLoop.Run(1f); // the item flies in, then the next button drops in
-        Click("UI Root/Screen_TopRight/NextBtn(Clone)/Next");
+        Click("UI Root/Screen_TopRight/NextBtn/Next");
         EngineLoop.Step();
     }
 

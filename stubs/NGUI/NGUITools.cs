@@ -11,11 +11,13 @@ public static class NGUITools
         return go;
     }
 
-    /// <summary>A copy of the prefab under the parent, local transform reset, on the parent's layer.</summary>
+    /// <summary>A copy of the prefab under the parent, local transform reset, on the parent's layer.
+    /// It keeps the prefab's name: the drag items read their number from their copy's name.</summary>
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
         if (prefab == null) throw new System.ArgumentException("The Object you want to instantiate is null.");
         GameObject go = Object.Instantiate(prefab);
+        go.name = prefab.name;
         Attach(parent, go);
         return go;
     }

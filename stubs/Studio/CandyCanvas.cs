@@ -29,7 +29,11 @@ public class CandyCanvas : MonoBehaviour
     public void SetDefaultCanvasMaterial()
     {
         UITexture tex = GetComponent<UITexture>();
-        if (tex != null && tex.material == null) tex.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+        if (tex == null) return;
+        if (tex.material == null) tex.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+        // The canvas draws into a texture of its size, which the material shows as its main texture.
+        Rect r = CanvasRect();
+        if (tex.material.GetTexture("_MainTex") == null) tex.material.SetTexture("_MainTex", new Texture2D(Mathf.Max(1, (int)r.width), Mathf.Max(1, (int)r.height)));
     }
 
     public void SetOriginTexture(string path)

@@ -49,7 +49,7 @@ public class HomeToolbar : MonoBehaviour
 
 /// <summary>
 /// Shows a taken picture in the page's snapshot view (the object "Snapshot" under "UI Root", made by PBase and kept
-/// hidden until now); Current is made on first use.
+/// hidden until now) and hides it when the view's close button is clicked; Current is made on first use.
 /// </summary>
 public class LBSnapshot : MonoBehaviour
 {
@@ -75,8 +75,18 @@ public class LBSnapshot : MonoBehaviour
             view.gameObject.SetActive(true);
             UITexture ui = view.GetComponentInChildren<UITexture>();
             if (ui != null) ui.mainTexture = tex;
+            // Its close button hides the view again (after the page's own handler).
+            Snapshot snapshot = view.GetComponent<Snapshot>();
+            if (snapshot != null) { snapshot.OnClickClose -= Hide; snapshot.OnClickClose += Hide; }
         }
         Debug.Log("LBSnapshot: showing a " + (tex != null ? tex.width + "x" + tex.height : "null") + " picture");
+    }
+
+    void Hide()
+    {
+        GameObject root = GameObject.Find("UI Root");
+        Transform view = root != null ? root.transform.Find("Snapshot") : null;
+        if (view != null) view.gameObject.SetActive(false);
     }
 }
 

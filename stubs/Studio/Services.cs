@@ -106,14 +106,26 @@ public static partial class WJUtils
         Log("AppendWatermarkTemplate " + (watermark != null ? watermark.name : "null"));
         StudioClock.After(delay, () => { if (callback != null) callback(sLastScreenshot); });
     }
-    // The path the screenshot would be saved to (nothing is written).
+    // Writes the last screenshot (when there is one) and answers its path.
     public static string SaveLastScreenshot(bool toAlbum)
     {
         string path = Path.Combine(Application.persistentDataPath, "LastScreenshot.png");
         Log("SaveLastScreenshot " + path);
+        WritePicture(path);
         return path;
     }
-    public static void SaveLastScreenshotToSystemAlbum(string album) { Log("SaveLastScreenshotToSystemAlbum " + album); }
+    // The system album is a folder of that name under persistentDataPath/Album.
+    public static void SaveLastScreenshotToSystemAlbum(string album)
+    {
+        Log("SaveLastScreenshotToSystemAlbum " + album);
+        WritePicture(Path.Combine(Application.persistentDataPath, "Album", album, DateTime.Now.Ticks + ".png"));
+    }
+    static void WritePicture(string path)
+    {
+        if (sLastScreenshot == null) return;
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, sLastScreenshot.EncodeToPNG());
+    }
     public static void SharePhoto(string path, string text, string facebookAppId) { Log("SharePhoto " + path + " " + text); }
 
     static void ResetServices() { sLastScreenshot = null; }

@@ -150,9 +150,18 @@ namespace UnityEngine
             }
         }
 
+        static readonly MethodInfo CloneOf = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
         static object RemapValue(object v, Dictionary<Object, Object> map)
         {
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : v;
+            var type = v.GetType();
+            if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly == typeof(Object).Assembly && !(v is Delegate))
+            {   // a [Serializable] class is serialized by value: the copy gets its own, pointing into the copy
+                var own = CloneOf.Invoke(v, null);
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (f.GetValue(own) is Object fo && map.TryGetValue(fo, out var fm)) f.SetValue(own, fm);
+                return own;
+            }
             if (v is Array arr)
             {
                 var copy = (Array)arr.Clone();
@@ -161,13 +170,12 @@ namespace UnityEngine
                         if (copy.GetValue(i) is Object e && map.TryGetValue(e, out var me)) copy.SetValue(me, i);
                 return copy;
             }
-            var type = v.GetType();
             var def = type.IsGenericType ? type.GetGenericTypeDefinition() : null;
             if (def == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type, v);
                 for (int i = 0; i < list.Count; i++)
-                    if (list[i] is Object e && map.TryGetValue(e, out var me)) list[i] = me;
+                    if (list[i] != null) list[i] = RemapValue(list[i], map);
                 return list;
             }
             if (def == typeof(Dictionary<,>) || def == typeof(HashSet<>)) return Activator.CreateInstance(type, v); // own copy, entries shared
