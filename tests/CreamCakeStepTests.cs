@@ -232,16 +232,6 @@ public class CreamCakeStepTests : EngineTest
     }
 
     // ---- P905: an oven is picked, its dial turned to the mark; the cakes rise and icing follows
-    static GameObject Locked(GameObject parent, string name, params Type[] comps)
-    {
-        var go = Add(parent, name);
-        Add(go, "Lock");
-        Add(go, "GetFree");
-        foreach (var t in comps) go.AddComponent(t);
-        go.AddComponent<LockObject>();
-        return go;
-    }
-
     static void RegisterBakeScene()
     {
         SceneManager.SceneTable["P905_Bake"] = () =>

@@ -264,16 +264,6 @@ public class DessertTests : EngineTest
         UICamera.currentTouch = null;
     }
 
-    static GameObject Locked(GameObject parent, string name, params Type[] comps)
-    {
-        var go = Add(parent, name);
-        Add(go, "Lock");
-        Add(go, "GetFree");
-        foreach (var t in comps) go.AddComponent(t);
-        go.AddComponent<LockObject>();
-        return go;
-    }
-
     static void RegisterSeparateEggScene()
     {
         SceneManager.SceneTable["P901_SeparateEgg"] = () =>

@@ -11,49 +11,15 @@ using static SceneKit;
 
 public class MacaronDollStepTests : EngineTest
 {
-    // ---- touch helpers: a finger pressed at a world point, moved, lifted
-    static UICamera.Touch sTouch;
-    static void Press(GameObject go, Vector3 at)
-    {
-        sTouch = new UICamera.Touch { pos = Camera.main.WorldToScreenPoint(at), pressed = go, dragged = go };
-        UICamera.currentTouch = sTouch;
-        UICamera.Notify(go, "OnPress", true);
-    }
-    static void Move(Vector3 to)
-    {
-        Vector2 end = Camera.main.WorldToScreenPoint(to);
-        sTouch.delta = end - sTouch.pos;
-        sTouch.pos = end;
-        UICamera.currentTouch = sTouch;
-        UICamera.Notify(sTouch.dragged, "OnDrag", sTouch.delta);
-    }
-    /// The finger lifts from what it holds (a drag-drop clone takes the touch over).
-    static void Release()
-    {
-        UICamera.currentTouch = sTouch;
-        if (sTouch.pressed != null) UICamera.Notify(sTouch.pressed, "OnPress", false);
-        UICamera.currentTouch = null;
-    }
     /// Pulled left out of its menu, then carried through world points and let go.
     static void DragOutLeft(GameObject go, params Vector3[] path)
     {
         Vector3 from = go.transform.position;
         Press(go, from);
-        Move(from + new Vector3(-0.3f, 0, 0));
+        MoveTo(from + new Vector3(-0.3f, 0, 0));
         EngineLoop.Run(0.2f);
-        foreach (Vector3 to in path) Move(to);
+        foreach (Vector3 to in path) MoveTo(to);
         Release();
-    }
-    static GameObject NextButton() => GameObject.Find("UI Root/Screen_TopRight").transform.GetChild(0).Find("Next").gameObject;
-
-    static GameObject Locked(GameObject parent, string name, params Type[] comps)
-    {
-        var go = Add(parent, name);
-        Add(go, "Lock");
-        Add(go, "GetFree");
-        foreach (var t in comps) go.AddComponent(t);
-        go.AddComponent<LockObject>();
-        return go;
     }
 
     static void Particles(params string[] paths)
@@ -493,10 +459,10 @@ public class MacaronDollStepTests : EngineTest
             GameObject bottle = GameObject.Find("bgPanel/CreamBottles/Scroll View/icon_cream" + cream);
             Vector3 from = bottle.transform.position, start = from + new Vector3(-0.3f, 0, 0);
             Press(bottle, from);
-            Move(start);
+            MoveTo(start);
             EngineLoop.Run(0.3f);
-            Move(new Vector3(0, 0, 0));
-            foreach (int d in dots) Move(Dot(d));
+            MoveTo(new Vector3(0, 0, 0));
+            foreach (int d in dots) MoveTo(Dot(d));
             Release();
         }
 
@@ -522,8 +488,8 @@ public class MacaronDollStepTests : EngineTest
         Assert.True(Vector3.Distance(Dot(1), placed.transform.Find("drawPos").position) < 1e-3f);
         Press(placed, Dot(1));
         EngineLoop.Run(0.2f);
-        Move(Dot(2));
-        Move(Dot(3));
+        MoveTo(Dot(2));
+        MoveTo(Dot(3));
         Release();
         // The last macaron closes, the creams are handed on and the next module's scene loads.
         EngineLoop.Run(7f);
@@ -602,8 +568,8 @@ public class MacaronDollStepTests : EngineTest
         void IntoBowl(GameObject go)
         {
             Press(go, go.transform.position);
-            Move(new Vector3(0.05f, 0.3f, 0));
-            Move(Vector3.zero);
+            MoveTo(new Vector3(0.05f, 0.3f, 0));
+            MoveTo(Vector3.zero);
             Release();
         }
 
@@ -611,7 +577,7 @@ public class MacaronDollStepTests : EngineTest
         GameObject flour = GameObject.Find("bgPanel/flour");
         Vector3 flourPlace = flour.transform.position;
         Press(flour, flourPlace);
-        Move(new Vector3(0.6f, 0, 0));
+        MoveTo(new Vector3(0.6f, 0, 0));
         Release();
         EngineLoop.Run(0.5f);
         Assert.True(Vector3.Distance(flourPlace, flour.transform.position) < 1e-4f);
@@ -636,11 +602,11 @@ public class MacaronDollStepTests : EngineTest
         GameObject whisk = GameObject.Find("bgPanel/blender1Layer/blender1");
         UISprite bar = GameObject.Find("UI Root/Screen_Top/progress").GetComponent<UISprite>();
         Press(whisk, whisk.transform.position);
-        Move(whisk.transform.position + new Vector3(0.05f, -0.15f, 0));
+        MoveTo(whisk.transform.position + new Vector3(0.05f, -0.15f, 0));
         EngineLoop.Run(2f);
         Assert.InRange(bar.fillAmount, 0.3f, 0.5f);
         EngineLoop.Run(3.2f);
-        Move(whisk.transform.position + new Vector3(-0.05f, 0, 0));
+        MoveTo(whisk.transform.position + new Vector3(-0.05f, 0, 0));
         Release();
         Assert.Equal(1f, bar.fillAmount);
         EngineLoop.Run(2.5f);

@@ -40,15 +40,6 @@ public class PhotoTests : EngineTest
         return scene;
     }
 
-    static string Logged(Action act)
-    {
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try { act(); } finally { Console.SetOut(stdout); }
-        return log.ToString();
-    }
-
     [Fact]
     public void CameraButtonShowsThePhotoWhichIsSharedMailedSavedToTheAlbumAndClosed()
     {

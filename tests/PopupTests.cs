@@ -12,15 +12,6 @@ public class PopupTests : EngineTest
 {
     static GameManager Gm => Singleton<GameManager>.Instance;
 
-    static string Logged(Action act)
-    {
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try { act(); } finally { Console.SetOut(stdout); }
-        return log.ToString();
-    }
-
     [Fact]
     public void InfoDialogButtonsReachTheirServicesAndTheGiftCodeUnlocksNothingByItself()
     {

@@ -311,30 +311,6 @@ public class RollCupTartStepTests : EngineTest
         AssertScene("P905_Bake", PageNumber.P905, info);
     }
 
-    // ---- a finger held across frames: pressed, moved, let go
-    static UICamera.Touch sFinger;
-    static void Press(GameObject go, Vector3 at)
-    {
-        sFinger = new UICamera.Touch { pos = UICamera.mainCamera.WorldToScreenPoint(at), pressed = go, dragged = go };
-        UICamera.currentTouch = sFinger;
-        UICamera.Notify(go, "OnPress", true);
-    }
-    static void MoveTo(Vector3 to)
-    {
-        if (sFinger.pressed == null) return;
-        UICamera.currentTouch = sFinger;
-        Vector2 p = UICamera.mainCamera.WorldToScreenPoint(to);
-        sFinger.delta = p - sFinger.pos;
-        sFinger.pos = p;
-        UICamera.Notify(sFinger.pressed, "OnDrag", sFinger.delta);
-    }
-    static void Release()
-    {
-        UICamera.currentTouch = sFinger;
-        if (sFinger.pressed != null) UICamera.Notify(sFinger.pressed, "OnPress", false);
-        UICamera.currentTouch = null;
-    }
-
     /// A shelf of bottles ("cream1".."cream12", or other names) in a scroll view, each pulled out by a
     /// drag to the left; its clone draws at its "drawPos".
     static GameObject Shelf(GameObject parent, string prefix, int count, Vector3 first, string name = "shelf")
@@ -454,7 +430,6 @@ public class RollCupTartStepTests : EngineTest
         AssertScene("P005_Cupcake", PageNumber.P908, info);
     }
 
-    static GameObject NextButton() => Find("UI Root/Screen_TopRight").transform.GetChild(0).Find("Next").gameObject;
 
     // ---- P918 (cake roll): creams painted on the paper, then the batter poured on it
     [Fact]

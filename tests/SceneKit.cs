@@ -1,6 +1,7 @@
 // Builders shared by the scene tests: the prefabs that scripts load (Resources.Table) and what every
 // page (PBase) loads and finds. Scene objects are made with Host.Add, as the host's scenes are.
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -48,4 +49,53 @@ static class SceneKit
     }
 
     public static void Click(GameObject go) => UICamera.Notify(go, "OnClick", null);
+
+    /// The page's next button (PBase puts the NextBtn prefab under Screen_TopRight).
+    public static GameObject NextButton() => GameObject.Find("UI Root/Screen_TopRight").transform.GetChild(0).Find("Next").gameObject;
+
+    /// A lockable item: its Lock and GetFree marks, the given components and a LockObject.
+    public static GameObject Locked(GameObject parent, string name, params Type[] comps)
+    {
+        var go = Host.Add(parent, name);
+        Host.Add(go, "Lock");
+        Host.Add(go, "GetFree");
+        foreach (var t in comps) go.AddComponent(t);
+        go.AddComponent<LockObject>();
+        return go;
+    }
+
+    // ---- a finger held across frames: pressed at a world point, moved, let go
+    static UICamera.Touch sFinger;
+    public static void Press(GameObject go, Vector3 at)
+    {
+        sFinger = new UICamera.Touch { pos = UICamera.mainCamera.WorldToScreenPoint(at), pressed = go, dragged = go };
+        UICamera.currentTouch = sFinger;
+        UICamera.Notify(go, "OnPress", true);
+    }
+    /// The drag goes to what holds the touch (a drag copy takes it over), unless the step ended it.
+    public static void MoveTo(Vector3 to)
+    {
+        if (sFinger.pressed == null) return;
+        UICamera.currentTouch = sFinger;
+        Vector2 p = UICamera.mainCamera.WorldToScreenPoint(to);
+        sFinger.delta = p - sFinger.pos;
+        sFinger.pos = p;
+        UICamera.Notify(sFinger.pressed, "OnDrag", sFinger.delta);
+    }
+    public static void Release()
+    {
+        UICamera.currentTouch = sFinger;
+        if (sFinger.pressed != null) UICamera.Notify(sFinger.pressed, "OnPress", false);
+        UICamera.currentTouch = null;
+    }
+
+    /// What the game logs (Debug.Log writes to standard output) while act runs.
+    public static string Logged(Action act)
+    {
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try { act(); } finally { Console.SetOut(stdout); }
+        return log.ToString();
+    }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -27,30 +26,22 @@ public class StartTests : EngineTest
     {
         Host.Start();
         EngineLoop.Step();
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
+        string log = SceneKit.Logged(() =>
         {
             EngineLoop.SendToAll("OnApplicationFocus", false);
             EngineLoop.SendToAll("OnApplicationFocus", true);
             EngineLoop.SendToAll("OnApplicationPause", true);
             EngineLoop.SendToAll("OnApplicationPause", false);
-            Assert.Contains("AddCommonLocalNotifications", log.ToString());
-            Assert.Contains("ClearAllLocalNotifications", log.ToString());
-            Assert.DoesNotContain("CheckRatingOnStartup", log.ToString());
+        });
+        Assert.Contains("AddCommonLocalNotifications", log);
+        Assert.Contains("ClearAllLocalNotifications", log);
+        Assert.DoesNotContain("CheckRatingOnStartup", log);
 
-            // Away for more than 90 seconds: the promotion data and the rating prompt run again.
-            EngineLoop.SendToAll("OnApplicationPause", true);
-            var app = UnityEngine.Object.FindObjectOfType<ApplicationScene>();
-            typeof(ApplicationScene).GetField("mEnterBackgroundTime", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(app, DateTime.Now.AddSeconds(-91));
-            EngineLoop.SendToAll("OnApplicationPause", false);
-            Assert.Contains("CheckRatingOnStartup", log.ToString());
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
+        // Away for more than 90 seconds: the promotion data and the rating prompt run again.
+        EngineLoop.SendToAll("OnApplicationPause", true);
+        var app = UnityEngine.Object.FindObjectOfType<ApplicationScene>();
+        typeof(ApplicationScene).GetField("mEnterBackgroundTime", BindingFlags.NonPublic | BindingFlags.Instance)
+            .SetValue(app, DateTime.Now.AddSeconds(-91));
+        Assert.Contains("CheckRatingOnStartup", SceneKit.Logged(() => EngineLoop.SendToAll("OnApplicationPause", false)));
     }
 }
