@@ -49,17 +49,7 @@ public class DessertTests : EngineTest
             }
             foreach (var tag in new[] { "candleTag", "fruitTag", "otherTag" }) Add(deco, tag, typeof(BoxCollider2D));
             deco.AddComponent<P909Deco>();
-            foreach (var name in new[] { "FinishLayer1", "FinishLayer2" })
-            {
-                var layer = Add(root, name);
-                layer.SetActive(false);
-                Add(layer, "screenshot", typeof(UITexture));
-                var board = Add(layer, "board");
-                Add(board, "btnShare", typeof(NGUIEventDelegate));
-                Add(board, "btnPhoto", typeof(NGUIEventDelegate));
-                if (name == "FinishLayer2") Add(board, "recipeName", typeof(UILabel));
-                layer.AddComponent<P910Finish>();
-            }
+            FinishLayers(root);
             var bg = Add(null, "bgPanel");
             Add(bg, "cakePos");
             Add(bg, "finalCakePos").transform.localPosition = new Vector3(0, -100, 0);

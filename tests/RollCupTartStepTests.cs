@@ -729,17 +729,7 @@ public class RollCupTartStepTests : EngineTest
                 Add(cake, "decopos");
                 Add(cake, "dishshadow", typeof(UISprite));
             }, cakeType);
-            foreach (var name in new[] { "FinishLayer1", "FinishLayer2" })
-            {
-                var layer = Add(root, name);
-                layer.SetActive(false);
-                Add(layer, "screenshot", typeof(UITexture));
-                var board = Add(layer, "board");
-                Add(board, "btnShare", typeof(NGUIEventDelegate));
-                Add(board, "btnPhoto", typeof(NGUIEventDelegate));
-                if (name == "FinishLayer2") Add(board, "recipeName", typeof(UILabel));
-                layer.AddComponent<P910Finish>();
-            }
+            FinishLayers(root);
             var bg = Add(null, "bgPanel");
             Add(bg, "cakePos");
             Add(bg, "finalCakePos");

@@ -33,6 +33,22 @@ static class SceneKit
         return root;
     }
 
+    /// The photo step's (P910) finish boards under the UI root: without and with a recipe unlocked.
+    public static void FinishLayers(GameObject root)
+    {
+        foreach (var name in new[] { "FinishLayer1", "FinishLayer2" })
+        {
+            var layer = Host.Add(root, name);
+            layer.SetActive(false);
+            Host.Add(layer, "screenshot", typeof(UITexture));
+            var board = Host.Add(layer, "board");
+            Host.Add(board, "btnShare", typeof(NGUIEventDelegate));
+            Host.Add(board, "btnPhoto", typeof(NGUIEventDelegate));
+            if (name == "FinishLayer2") Host.Add(board, "recipeName", typeof(UILabel));
+            layer.AddComponent<P910Finish>();
+        }
+    }
+
     /// A new game of the given dessert, its modules passed up to the one named.
     public static GameManager.MiniGameInfo NewGame(PageNumber game, PageNumber upTo)
     {
