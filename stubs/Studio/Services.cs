@@ -3,6 +3,7 @@
 // the reward video is never ready, purchase and restore answer "not bought"; IsInAppPurchased reads
 // flags that only SetInAppPurchased writes; everything else logs what it was asked.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -50,22 +51,23 @@ public static partial class WJUtils
     { Log("UmengEvent " + eventId + " " + (values == null ? "" : string.Join(",", values))); }
 
     // ---- in-app purchase ----
-    static string IapKey(string id) { return "WJUtils.IAP." + id; }
+    // Kept in memory only: no saved file or setting can mark a product bought.
+    static readonly HashSet<string> sPurchased = new HashSet<string>();
 
     // True when any of the ids was flagged by SetInAppPurchased.
     public static bool IsInAppPurchased(params string[] ids)
     {
         if (ids == null) return false;
         foreach (string id in ids)
-            if (!string.IsNullOrEmpty(id) && PlayerPrefs.GetInt(IapKey(id), 0) == 1) return true;
+            if (!string.IsNullOrEmpty(id) && sPurchased.Contains(id)) return true;
         return false;
     }
     public static void SetInAppPurchased(string id, bool purchased)
     {
         Log("SetInAppPurchased " + id + " " + purchased);
         if (string.IsNullOrEmpty(id)) return;
-        PlayerPrefs.SetInt(IapKey(id), purchased ? 1 : 0);
-        PlayerPrefs.Save();
+        StudioClock.Init();
+        if (purchased) sPurchased.Add(id); else sPurchased.Remove(id);
     }
     // No store here: nothing is bought, so the result callback is never called.
     public static void InAppPurchase(int tag, string iapId, Action<int, string> callback)
@@ -128,5 +130,5 @@ public static partial class WJUtils
     }
     public static void SharePhoto(string path, string text, string facebookAppId) { Log("SharePhoto " + path + " " + text); }
 
-    static void ResetServices() { sLastScreenshot = null; }
+    static void ResetServices() { sLastScreenshot = null; sPurchased.Clear(); }
 }
