@@ -29,7 +29,9 @@ public static class Host
             // The toolbar prefab P201Scene instantiates (Resources/UI/Base/Perfabs/HomeToolbar).
             GameObject prefabs = Add(null, "Prefabs");
             prefabs.SetActive(false);
-            Resources.Table["UI/Base/Perfabs/HomeToolbar"] = Add(prefabs, "HomeToolbar", typeof(HomeToolbar));
+            GameObject toolbar = Add(prefabs, "HomeToolbar", typeof(HomeToolbar));
+            Add(toolbar, "ButtonInfo", typeof(UISprite), typeof(BoxCollider2D));
+            Resources.Table["UI/Base/Perfabs/HomeToolbar"] = toolbar;
             Add(null, "PBase", typeof(P201Scene));
         };
 

@@ -53,6 +53,24 @@ public class HomeTests : EngineTest
     }
 
     [Fact]
+    public void ToolbarInfoButtonOpensTheInfoDialogOnce()
+    {
+        SceneKit.Prefab("UI/Base/Perfabs/InfoDialog", p => Host.Add(p, "title", typeof(UISprite)), typeof(UIWidget), typeof(InfoDialog));
+        SceneManager.LoadScene("P201_Home");
+        EngineLoop.Run(1.5f);
+        int Dialogs() { int n = 0; foreach (Transform t in GameObject.Find("UI Root").transform) if (t.name == "InfoDialog(Clone)") n++; return n; }
+
+        Click("HomeToolbar(Clone)/ButtonInfo");
+        EngineLoop.Run(0.5f);
+        Assert.Equal(1, Dialogs());
+        Assert.True(UnityEngine.Object.FindObjectOfType<InfoDialog>().IsShowed);
+        EngineLoop.Run(2f);
+        Click("HomeToolbar(Clone)/ButtonInfo");
+        EngineLoop.Run(0.5f);
+        Assert.Equal(1, Dialogs());
+    }
+
+    [Fact]
     public void SurveyAnswersAreKeptAndAnAnsweredSurveyIsNotShownAgain()
     {
         Host.UIRoot();

@@ -1,7 +1,6 @@
-// Stand-in for the studio's screen furniture PopupMenu, HomeToolbar, LBSnapshot and
+// Stand-in for the studio's screen furniture PopupMenu, LBSnapshot and
 // TransparentBackgroundScreenshotRecorder (the studio's shared library, not shipped with the project).
 using System.IO;
-using DG.Tweening;
 using UnityEngine;
 
 /// <summary>The in-game menu: its buttons raise OnClickGoHome and OnClickTakePhoto.</summary>
@@ -15,36 +14,6 @@ public class PopupMenu : MonoBehaviour
     public void ClickGoHome() { if (OnClickGoHome != null) OnClickGoHome(); }
     /// <summary>What the camera button calls.</summary>
     public void ClickTakePhoto() { if (OnClickTakePhoto != null) OnClickTakePhoto(); }
-}
-
-/// <summary>The home screen's toolbar: slides out of the screen (by outOffset) and back.</summary>
-public class HomeToolbar : MonoBehaviour
-{
-    public Vector3 outOffset = new Vector3(0f, -300f, 0f);
-    public float moveTime = 0.3f;
-    public bool IsIn { get; private set; } = true;
-    Vector3 mInPos;
-    bool mSaved;
-
-    void Awake() { Save(); }
-
-    public void MoveIn() { Move(true); }
-    public void MoveOut() { Move(false); }
-
-    void Move(bool moveIn)
-    {
-        Save();
-        IsIn = moveIn;
-        transform.DOKill();
-        transform.DOLocalMove(moveIn ? mInPos : mInPos + outOffset, moveTime);
-    }
-
-    void Save()
-    {
-        if (mSaved) return;
-        mSaved = true;
-        mInPos = transform.localPosition;
-    }
 }
 
 /// <summary>
