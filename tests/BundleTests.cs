@@ -62,9 +62,9 @@ public class BundleTests : EngineTest
 
     static readonly Dictionary<string, (string, string)> Shipped = new()
     {
-        ["Model/cake.assetbundle"] = ("cake v1", "h1"),
+        ["Model/cake.assetbundle"] = ("cake", "h1"),
         ["Scene/shop.assetbundle"] = ("shop", "h2"),
-        ["UI/atlas.assetbundle"] = ("atlas", "h3"),
+        ["UI/atlas.assetbundle"] = ("atlas UIAtlas", "h3"),
     };
 
     [Fact]
@@ -72,17 +72,17 @@ public class BundleTests : EngineTest
     {
         WriteBundles(Application.streamingAssetsPath, Shipped);
         Report r = FromStreamingAssets();
-        Assert.Equal((3, 16L), r.pre);
+        Assert.Equal((3, 21L), r.pre);
         Assert.Equal(new[] { "Model/cake.assetbundle 1/3", "Scene/shop.assetbundle 2/3", "UI/atlas.assetbundle 3/3" }, r.done.OrderBy(s => s));
         Assert.True(r.finished);
-        Assert.Equal("cake v1", File.ReadAllText(Cache + "/Model/cake.assetbundle"));
+        Assert.Equal("cake", File.ReadAllText(Cache + "/Model/cake.assetbundle"));
 
         // Nothing changed: nothing is copied.
         Assert.Equal((0, 0L), FromStreamingAssets().pre);
 
         // The service holds the same bundles but the cake's hash changed: only it is fetched.
         string served = Path.Combine(Path.GetTempPath(), "bundle-service-" + Guid.NewGuid().ToString("N"));
-        WriteBundles(served, new Dictionary<string, (string, string)>(Shipped) { ["Model/cake.assetbundle"] = ("cake v2!", "h9") });
+        WriteBundles(served, new Dictionary<string, (string, string)>(Shipped) { ["Model/cake.assetbundle"] = ("cake\nplate", "h9") });
         var service = new BundleService(served);
         service.Start();
         try
@@ -90,9 +90,9 @@ public class BundleTests : EngineTest
             r = FromWeb(service.Port);
             Assert.True(r.finished);
             Assert.Equal(new[] { "/" + AssetsBundleUpdater.ManifestFileName, "/Model/cake.assetbundle" }, service.Requests);
-            Assert.Equal((1, 8L), r.pre);
-            Assert.Equal((8L, 8L), r.progress);
-            Assert.Equal("cake v2!", File.ReadAllText(Cache + "/Model/cake.assetbundle"));
+            Assert.Equal((1, 10L), r.pre);
+            Assert.Equal((10L, 10L), r.progress);
+            Assert.Equal("cake\nplate", File.ReadAllText(Cache + "/Model/cake.assetbundle"));
         }
         finally { service.Stop(); Directory.Delete(served, true); }
 
@@ -118,7 +118,7 @@ public class BundleTests : EngineTest
         File.WriteAllText(Cache + "/Model/cake.assetbundle", "broken");
         Assert.Equal((0, 0L), FromStreamingAssets().pre); // the manifests agree, so the file stays
         AssetsBundleManager.ForceReplaceBundleFromStreamingAssets();
-        Assert.Equal("cake v1", File.ReadAllText(Cache + "/Model/cake.assetbundle"));
+        Assert.Equal("cake", File.ReadAllText(Cache + "/Model/cake.assetbundle"));
 
         // The service lists a changed bundle it does not hold (404): failure, and the local
         // manifest is kept, so the next update asks for it again.
@@ -138,6 +138,24 @@ public class BundleTests : EngineTest
 
         // No service listening at all.
         Assert.False(FromWeb(service.Port).finished);
-        Assert.Equal("atlas", File.ReadAllText(Cache + "/UI/atlas.assetbundle"));
+        Assert.Equal("atlas UIAtlas", File.ReadAllText(Cache + "/UI/atlas.assetbundle"));
+    }
+
+    [Fact]
+    public void AnAtlasBundleLoadsOnceOnlyListedAssetsLoadAndTheCacheClears()
+    {
+        WriteBundles(Application.streamingAssetsPath, Shipped);
+        Assert.True(FromStreamingAssets().finished);
+        UIAtlas atlas = AssetsBundleManager.LoadUIAtlas("atlas");
+        Assert.NotNull(atlas);
+        Assert.Equal("atlas(Clone)", atlas.name);
+        Assert.Same(atlas, AssetsBundleManager.LoadUIAtlas("atlas"));
+        Assert.Null(AssetsBundleManager.LoadModel("cake", "anything"));
+
+        AssetsBundleManager.ClearCache();
+        EngineLoop.Step();
+        Assert.False(File.Exists(Cache + "/UI/atlas.assetbundle"));
+        Assert.True(atlas == null);
+        Assert.Null(AssetsBundleManager.LoadUIAtlas("atlas"));
     }
 }

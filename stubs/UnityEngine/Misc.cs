@@ -127,25 +127,45 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
     }
 
-    /// A bundle loads when its file exists; its assets are blank placeholders of the asked type,
-    /// named after the asset (nothing in the file is read).
+    /// A bundle loads when its file exists. The file lists the assets it holds, one a line: the asset's name,
+    /// then the component types its root object carries ("cake_atlas UIAtlas"). An asset is a blank placeholder
+    /// of the asked type, named after the asset and carrying those components; a name not listed answers null.
     public class AssetBundle : Object
     {
         readonly Dictionary<(string, Type), Object> loadedAssets = new();
+        readonly Dictionary<string, Type[]> listed = new();
 
         public static AssetBundle LoadFromFile(string path)
         {
             if (string.IsNullOrEmpty(path) || !File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-            return new AssetBundle { name = Path.GetFileName(path) };
+            var bundle = new AssetBundle { name = Path.GetFileName(path) };
+            foreach (string line in File.ReadAllLines(path))
+            {
+                string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0) continue;
+                var types = new Type[words.Length - 1];
+                for (int i = 1; i < words.Length; i++)
+                {
+                    types[i - 1] = typeof(AssetBundle).Assembly.GetTypes().FirstOrDefault(t => (t.Name == words[i] || t.FullName == words[i]) && typeof(Component).IsAssignableFrom(t));
+                    if (types[i - 1] == null) { Debug.LogError("Unknown component " + words[i] + " in archive file: " + path); return null; }
+                }
+                bundle.listed[words[0]] = types;
+            }
+            return bundle;
         }
 
         public Object LoadAsset(string name) => LoadAsset(name, typeof(GameObject));
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public Object LoadAsset(string name, Type type)
         {
-            if (string.IsNullOrEmpty(name)) return null;
+            if (string.IsNullOrEmpty(name) || !listed.TryGetValue(name, out Type[] components)) return null;
             if (type == null || type == typeof(Object)) type = typeof(GameObject);
-            if (!loadedAssets.TryGetValue((name, type), out var a) || a == null) loadedAssets[(name, type)] = a = Placeholder(name, type);
+            if (!loadedAssets.TryGetValue((name, type), out var a) || a == null)
+            {
+                loadedAssets[(name, type)] = a = Placeholder(name, type);
+                GameObject go = a as GameObject ?? (a as Component)?.gameObject;
+                foreach (Type c in components) if (go != null && go.GetComponent(c) == null) go.AddComponent(c);
+            }
             return a;
         }
         public Object[] LoadAllAssets() => loadedAssets.Values.ToArray();
