@@ -5,21 +5,10 @@ using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static SceneKit;
 
 public class HomeTests : EngineTest
 {
-    static void Click(string name) => UICamera.Notify(GameObject.Find(name), "OnClick", null);
-
-    // A prefab as the Unity project holds it at that Resources path: built under an inactive holder.
-    static GameObject Prefab(string path, params Type[] components)
-    {
-        GameObject holder = new GameObject("prefabs");
-        holder.SetActive(false);
-        GameObject go = Host.Add(holder, path.Substring(path.LastIndexOf('/') + 1), components);
-        Resources.Table[path] = go;
-        return go;
-    }
-
     [Fact]
     public void StartButtonGoesToThePosterOnTheFirstRunThenToTheShopOrTheMatch()
     {
@@ -55,7 +44,7 @@ public class HomeTests : EngineTest
     [Fact]
     public void ToolbarInfoButtonOpensTheInfoDialogOnce()
     {
-        SceneKit.Prefab("UI/Base/Perfabs/InfoDialog", p => Host.Add(p, "title", typeof(UISprite)), typeof(UIWidget), typeof(InfoDialog));
+        Prefab("UI/Base/Perfabs/InfoDialog", p => Host.Add(p, "title", typeof(UISprite)), typeof(UIWidget), typeof(InfoDialog));
         SceneManager.LoadScene("P201_Home");
         EngineLoop.Run(1.5f);
         int Dialogs() { int n = 0; foreach (Transform t in GameObject.Find("UI Root").transform) if (t.name == "InfoDialog(Clone)") n++; return n; }
@@ -74,9 +63,9 @@ public class HomeTests : EngineTest
     public void SurveyAnswersAreKeptAndAnAnsweredSurveyIsNotShownAgain()
     {
         Host.UIRoot();
-        GameObject gender = Prefab("UI/Base/survey/prefabs/gender_survey", typeof(LBPlayerSurvey));
+        GameObject gender = Prefab("UI/Base/survey/prefabs/gender_survey", null, typeof(LBPlayerSurvey));
         foreach (string b in new[] { "girl", "boy" }) Host.Add(gender, b, typeof(UISprite), typeof(BoxCollider2D));
-        GameObject age = Prefab("UI/Base/survey/prefabs/age_survey_green", typeof(LBPlayerSurvey));
+        GameObject age = Prefab("UI/Base/survey/prefabs/age_survey_green", null, typeof(LBPlayerSurvey));
         Host.Add(age, "ageLabel", typeof(UILabel));
         for (int i = 0; i <= 9; i++) Host.Add(age, "num" + i, typeof(UISprite), typeof(BoxCollider2D));
         foreach (string b in new[] { "ok", "age_delete" }) Host.Add(age, b, typeof(UISprite), typeof(BoxCollider2D));
@@ -116,13 +105,13 @@ public class HomeTests : EngineTest
     public void DailyBonusShowsOnceADayAndPaysHeartsOnlyAfterItsEntryAnimation()
     {
         Host.UIRoot();
-        GameObject layer = Prefab("UI/Game/P101_MainUI/Prefabs/DailyBonusLayer", typeof(Animator), typeof(DailyBonusLayer));
+        GameObject layer = Prefab("UI/Game/P101_MainUI/Prefabs/DailyBonusLayer", null, typeof(Animator), typeof(DailyBonusLayer));
         GameObject candyLayer = Host.Add(layer, "candyLayer", typeof(UIPanel));
         Host.Add(Host.Add(candyLayer, "candy", typeof(SkeletonAnimation)), "dish");
         Host.Add(Host.Add(layer, "Screen_TopRight", typeof(UIAnchor)), "icon", typeof(UISprite));
         Host.Add(layer, "num", typeof(UILabel));
         Host.Add(layer, "clickLayer", typeof(BoxCollider2D));
-        Prefab("Particles/heartfly", typeof(ParticleSystem), typeof(Renderer));
+        Prefab("Particles/heartfly", null, typeof(ParticleSystem), typeof(Renderer));
         PlayerPrefs.SetInt("DailyBonus" + DateTime.Now.AddDays(-1).ToString("yyyyMMdd"), 1); // yesterday's bonus taken
 
         int hearts = GameManager.Instance.GetHeartNum();
@@ -155,7 +144,7 @@ public class HomeTests : EngineTest
     public void MessageBoxShowsTheButtonsOfItsFlagAndAnswersTheClickedOne()
     {
         Host.UIRoot();
-        GameObject prefab = Prefab("UI/MessageBox", typeof(UIWidget));
+        GameObject prefab = Prefab("UI/MessageBox", null, typeof(UIWidget));
         Host.Add(prefab, "Description", typeof(UILabel));
         foreach (string b in new[] { "Yes", "No", "Ok" }) Host.Add(prefab, b, typeof(UISprite), typeof(BoxCollider2D), typeof(UIButton));
 

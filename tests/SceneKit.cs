@@ -65,6 +65,7 @@ static class SceneKit
     }
 
     public static void Click(GameObject go) => UICamera.Notify(go, "OnClick", null);
+    public static void Click(string path) => Click(GameObject.Find(path));
 
     /// The page's next button (PBase puts the NextBtn prefab under Screen_TopRight).
     public static GameObject NextButton() => GameObject.Find("UI Root/Screen_TopRight").transform.GetChild(0).Find("Next").gameObject;

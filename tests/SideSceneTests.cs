@@ -24,8 +24,6 @@ public class SideSceneTests : EngineTest
         return go;
     }
 
-    static void Click(string path) => UICamera.Notify(GameObject.Find(path), "OnClick", null);
-
     // ---- the costume room P031
     const string Icons = "bgPanel/frameLayer/frameLeft/";
 

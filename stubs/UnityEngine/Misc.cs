@@ -134,6 +134,7 @@ namespace UnityEngine
     {
         readonly Dictionary<(string, Type), Object> loadedAssets = new();
         readonly Dictionary<string, Type[]> listed = new();
+        static Type[] sComponentTypes; // the component types a bundle file may name, looked up once
 
         public static AssetBundle LoadFromFile(string path)
         {
@@ -143,12 +144,10 @@ namespace UnityEngine
             {
                 string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0) continue;
-                var types = new Type[words.Length - 1];
-                for (int i = 1; i < words.Length; i++)
-                {
-                    types[i - 1] = typeof(AssetBundle).Assembly.GetTypes().FirstOrDefault(t => (t.Name == words[i] || t.FullName == words[i]) && typeof(Component).IsAssignableFrom(t));
-                    if (types[i - 1] == null) { Debug.LogError("Unknown component " + words[i] + " in archive file: " + path); return null; }
-                }
+                sComponentTypes ??= typeof(AssetBundle).Assembly.GetTypes().Where(t => typeof(Component).IsAssignableFrom(t)).ToArray();
+                Type[] types = words.Skip(1).Select(w => sComponentTypes.FirstOrDefault(t => t.Name == w || t.FullName == w)).ToArray();
+                int unknown = Array.IndexOf(types, null);
+                if (unknown >= 0) { Debug.LogError("Unknown component " + words[unknown + 1] + " in archive file: " + path); return null; }
                 bundle.listed[words[0]] = types;
             }
             return bundle;
