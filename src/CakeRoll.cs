@@ -168,7 +168,8 @@ public class CakeRoll : CakeBase
 		mEatParticle.transform.localPosition = new Vector3(0.0f, 265.0f + mEatHeightOffset);
 		mEatParticle.Play();
 		
-		mEatPanel.clipOffset = new Vector2(mEatPanel.clipOffset.x, mEatHeightOffset);
+		if(mEatPanel != null)
+			mEatPanel.clipOffset = new Vector2(mEatPanel.clipOffset.x, mEatHeightOffset);
 	}
 	
 	public override bool IsFinishEating()
