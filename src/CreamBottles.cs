@@ -559,6 +559,9 @@ public class CreamBottles : MonoBehaviour
 
                             DestroyDisplayLine(outSprite.transform.parent.gameObject);
 
+                            var listener = outSprite.GetComponent<EventListener_NGUI>();
+                            listener.BreakMovedAndEnded();
+
                             // Touch is switched off when the trace completes. It stays off until
                             // isTouchEnabled is set true from outside or AnimationIn finishes.
                             this.isTouchEnabled = false;
