@@ -427,7 +427,7 @@ public class CreamBottles_P913 : MonoBehaviour
 		
 		newOutSprite.transform.DORotate(new Vector3(0, 0, degree), 0.2f, RotateMode.Fast);
 		newOutSprite.transform.DOScale(newOutSprite.transform.localScale * newScale, 0.2f);
-		Vector3 endPoint = m_CurrentGraph.transform.GetChildByName("dot1").position;
+		Vector3 endPoint = m_CurrentGraph ? m_CurrentGraph.transform.GetChildByName("dot1").position : newOutSprite.transform.GetChildByName("drawPos").transform.position;
 		Vector3 drawPointPosition = newOutSprite.transform.GetChildByName("drawPos").transform.position;
 		// The click path moves the clone so that its drawPos child ends up on dot1 after the 90
 		// degree turn and the 1.1 scale. The base move brings the unrotated drawPos onto dot1.
@@ -593,6 +593,7 @@ public class CreamBottles_P913 : MonoBehaviour
 							GameObject original = outSprite.GetUserData("Original") as GameObject;
 							
 		                    DestroyDisplayLine(outSprite.transform.parent.gameObject);
+		                    outSprite.GetComponent<EventListener_NGUI>().BreakMovedAndEnded();
 		                    // After a finished picture, scrolling and touching stay locked until
 		                    // something sets isTouchEnabled again.
 		                    isTouchEnabled = false;
