@@ -247,10 +247,11 @@ public static class HfUtils
         Vector3[] sides = sprite.GetSides(sprite.transform);    // 左，上，右，下
         UISpriteData spriteData = sprite.GetAtlasSprite();
         Vector3 localPos = sprite.transform.InverseTransformPoint(worldPosition);
-        // Integer division: a sprite drawn at 300 wide from 100 atlas pixels gives a factor of 3,
-        // but 150 from 100 gives 1, so padding is only scaled by whole multiples.
-        int orginWidth = sprite.width / spriteData.width;
-        int orginHeight = sprite.height / spriteData.height;
+        // Float division by the padded atlas size: a sprite drawn at 150 wide from 100 atlas
+        // pixels, padding included, gives a factor of 1.5, so padding is scaled by the actual
+        // display ratio.
+        float orginWidth = (float)sprite.width / (spriteData.width + spriteData.paddingLeft + spriteData.paddingRight);
+        float orginHeight = (float)sprite.height / (spriteData.height + spriteData.paddingTop + spriteData.paddingBottom);
 
         // Outside the padded content area counts as transparent; inside it, the atlas pixel under
         // the point is sampled.
