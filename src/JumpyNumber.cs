@@ -55,6 +55,8 @@ public class JumpyNumber : MonoBehaviour
     public void SetCurValue(int v)
     {
         mValue = v;
+        if (mValueLab == null)
+            mValueLab = GetComponent<UILabel>();
         mValueLab.text = PrefixStr + mValue.ToString() + SuffixStr;
     }
 }
