@@ -473,6 +473,7 @@ public class P008 : PBase
                 var panel = cloneSprite.GetComponent<UISprite>();
                 panel.depth = HfUtils.GetChildByName(m_Trash.transform,"trash2").GetComponent<UISprite>().depth + 1;
                 panel.ParentHasChanged();
+                go.SetActive(false);
 
                 Sequence seq = DOTween.Sequence();
                 // Sequence: snap to the original's rotation and scale above the bin mouth (0.5

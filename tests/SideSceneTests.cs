@@ -380,6 +380,25 @@ public class SideSceneTests : EngineTest
         Assert.Equal(P008.Step.TYPE2, cleanUp.m_CurrentStep);
         Assert.False(slots.gameObject.activeSelf);
         Assert.True(desk.Find("type2/pos1").GetComponent<BoxCollider2D>().enabled);
+
+        // Rounds two and three, then rubbish dragged over the bin leaves the desk for good.
+        for (int t = 2; t <= 3; t++)
+        {
+            EngineLoop.Run(1f); // the tray slides in
+            foreach (Transform item in desk.Find("type" + t))
+            {
+                Transform slot = slots.parent.Find("typePos" + t).Cast<Transform>().First(s => s.GetComponent<UISprite>().spriteName == item.GetComponent<UISprite>().spriteName);
+                Drag(item.gameObject, slot.position.x, slot.position.y);
+                EngineLoop.Run(0.2f);
+            }
+            EngineLoop.Run(1.6f);
+        }
+        Assert.Equal(P008.Step.TRASH, cleanUp.m_CurrentStep);
+        GameObject paper = desk.Find("bumf/bumf1").gameObject;
+        EngineLoop.Run(1f); // the bin slides in
+        Drag(paper, 0, -300);
+        EngineLoop.Run(1f);
+        Assert.False(paper.activeSelf);
     }
 
     // ---- the windows P010
