@@ -59,7 +59,7 @@ public class P009DragDrop : UIDragDropItem
         Destroy(cloneGo.GetComponent<UIButtonScale>());
 
         // Scene touch stays off until the tween's completion callback turns it back on; each
-        // placing branch below does that, but Particle and default do not.
+        // placing branch below does that, and Particle and default turn it back on at once.
         p009Script.SetSceneTouchEnable(false);
 
         switch (p009Script.mCurrentStep)
@@ -175,8 +175,12 @@ public class P009DragDrop : UIDragDropItem
                 });
                 break;
             case P009Paster.P009Step.Particle:
+                NGUITools.Destroy(cloneGo);
+                p009Script.SetSceneTouchEnable(true);
                 break;
             default:
+                NGUITools.Destroy(cloneGo);
+                p009Script.SetSceneTouchEnable(true);
                 break;
         }
         Common.PlaySoundEffect("Common:01");
@@ -497,9 +501,13 @@ public class P009DragDrop : UIDragDropItem
                         Common.PlaySoundEffect("Common:putdown");
                         break;
                     case P009Paster.P009Step.Particle:
+                        NGUITools.Destroy(cloneObject);
+                        p009Script.SetSceneTouchEnable(true);
                         
                         break;
                     default:
+                        NGUITools.Destroy(cloneObject);
+                        p009Script.SetSceneTouchEnable(true);
                         break;
                 }
             }
