@@ -438,7 +438,8 @@ public class P102Recipe : PBase
             sender.transform.parent.gameObject.GetComponent<UIButton>().isEnabled = false;
 
             // 目前使用的選擇為空
-            PlayerPrefs.SetInt("ChooseMadeCake" + cakeName, 0);
+            if (PlayerPrefs.GetInt("ChooseMadeCake" + cakeName, 0) == slotNo)
+                PlayerPrefs.SetInt("ChooseMadeCake" + cakeName, 0);
 
             RefreshNew();
 

@@ -153,6 +153,26 @@ public class RecipeAndMatchTests : EngineTest
     }
 
     [Fact]
+    public void DeletingASavedCakeOtherThanTheShownOneKeepsTheShownChoice()
+    {
+        ShopKit.Prefab("UI/Game/P101_MainUI/Prefabs/NoticeBoard_deletecake", p => { ShopKit.N(p, "OK"); ShopKit.N(p, "Close"); }, typeof(PopupBoxBase));
+        for (int slot = 1; slot <= 3; slot++) PlayerPrefs.SetInt("MyRecipe_CreamCake" + slot, 1);
+        PlayerPrefs.SetInt("ChooseMadeCakeCreamCake", 1);
+        SceneManager.LoadScene("P102_Main_Recipe");
+        EngineLoop.Run(0.5f);
+        Transform layer = GameObject.Find("bgPanel/RecipeLayer").transform;
+        ShopKit.Click(layer.Find("button_myrecipe").gameObject);
+        foreach (int slot in new[] { 2, 1 })
+        {
+            ShopKit.Click(layer.Find("recipe2/page1/board" + slot + "/delete").gameObject);
+            ShopKit.Click(GameObject.Find("UI Root/Screen_Center/NoticeBoard_deletecake(Clone)/OK"));
+            EngineLoop.Run(0.5f);
+            Assert.False(CakeBase.HaveMyRecipe("CreamCake", slot));
+            Assert.Equal(slot == 2 ? 1 : 0, PlayerPrefs.GetInt("ChooseMadeCakeCreamCake"));
+        }
+    }
+
+    [Fact]
     public void MatchDayShowsThreeJudgesAndTheirWishesThenStartsTheMatchGame()
     {
         GameManager gm = GameManager.Instance;
