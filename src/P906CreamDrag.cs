@@ -26,6 +26,7 @@ public class P906CreamDrag : UIDragDropItem
     mCanvas = creamGo.GetComponent<CandyCanvas>();
     mUiTexture = mCanvas.gameObject.GetComponent<UITexture>();
     p906Script = GameObject.Find("PBase").GetComponent<P906SpreadCake>();
+    if (!cloneOnDrag) DataManagerShortcuts.SaveCurrentLocalScale(gameObject);
   }
 
   void OnClick()
@@ -151,7 +152,7 @@ public class P906CreamDrag : UIDragDropItem
     {
       GetComponent<UIButton>().enabled = false;
       transform.DOKill(false);
-      transform.DOScale(1.05f*DataManagerShortcuts.GetSavedLocalScale(cloneObject), 0.1f);
+      transform.DOScale(1.05f*DataManagerShortcuts.GetSavedLocalScale(cloneOnDrag ? cloneObject : gameObject), 0.1f);
 
       if (!draggedItems.Contains(this)) draggedItems.Add(this);
 
@@ -269,6 +270,16 @@ public class P906CreamDrag : UIDragDropItem
           oldObject.SetActive(true);
           NGUITools.Destroy(cloneObject);
         });
+      }
+      else {
+        transform.DOScale(DataManagerShortcuts.GetSavedLocalScale(gameObject), 0.1f);
+        GetComponent<UIButton>().enabled = true;
+        if (mButton != null) mButton.isEnabled = true;
+        else if (mCollider != null) mCollider.enabled = true;
+        else if (mCollider2D != null) mCollider2D.enabled = true;
+
+        // Re-enable the drag scroll
+        if (mDragScrollView != null) Invoke("EnableDragScrollView", 0.001f);
       }
       if (particle) {
         particle.Stop();
