@@ -84,6 +84,10 @@ public class SpineAttachmentChange : MonoBehaviour
     /// <returns></returns>
     public void ChangeTexture(string slotName, Texture2D texture)
     {
+        if (skeleton == null)
+        {
+            Preload();
+        }
         Slot slot = skeleton.FindSlot(slotName);
         if (slot == null)
         {
