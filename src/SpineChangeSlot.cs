@@ -74,6 +74,7 @@ public class SpineChangeSlot : MonoBehaviour {
     /// <returns></returns>
     public void ChangeTexture(string slotName, string attachmentName)
     {
+        Preload();
         var currentSkin = skeleton.Data.DefaultSkin;//默认皮肤
         // The active skin is used when set; only a skeleton with no skin falls back to the data's
         // default skin.
