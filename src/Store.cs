@@ -114,14 +114,17 @@ public class Store : PopupBoxBase {
 
 	/// <summary>
 	/// Switching to the full store clears mIsAdsVisible so this popup's hide does not bring ads
-	/// back; the new store captured the ad state itself and restores it when it closes. The finish
+	/// back; the new store takes over the ad state and restores it when it closes. The finish
 	/// callback is handed on so it fires after the full store closes.
 	/// </summary>
 	protected void OnClickMainStore() {
 		gameObject.GetComponent<Animator>().Play("PopOut");
+		bool adsVisible = mIsAdsVisible;
 		mIsAdsVisible = false;
 		Hide(null, true);
-		ShowMainStore(mMiniStoreKey).SetStoreCloseEnd(mFinishEvent);
+		Store mainStore = ShowMainStore(mMiniStoreKey);
+		mainStore.mIsAdsVisible = mainStore.mIsAdsVisible || adsVisible;
+		mainStore.SetStoreCloseEnd(mFinishEvent);
 		Common.PlaySoundEffect("Common:01");
 	}
 		
