@@ -755,12 +755,12 @@ public class StringsTemplate
 
                 tem = new StringsTemplate();
                 tem.key = "@notice:birthday1";
-                tem.text = "We'll celebrate it for you!";
+                tem.text = "When is your birthday?";
                 msData.Add(tem.key, tem);
 
                 tem = new StringsTemplate();
                 tem.key = "@notice:birthday2";
-                tem.text = "Level Up Can Get More Deco!";
+                tem.text = "We'll celebrate it for you!";
                 msData.Add(tem.key, tem);
 
                 tem = new StringsTemplate();
