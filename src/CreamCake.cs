@@ -169,7 +169,8 @@ public class CreamCake : CakeBase
 		// The particle follows the bite edge, 265 above the clip offset.
 		mEatParticle.transform.localPosition = new Vector3 (0, 265 + mEatHeightOffset);
 		mEatParticle.Play ();
-		mEatPanel.clipOffset = new Vector2 (mEatPanel.clipOffset.x, mEatHeightOffset);
+		if (mEatPanel != null)
+			mEatPanel.clipOffset = new Vector2 (mEatPanel.clipOffset.x, mEatHeightOffset);
 	}
 
 	public override bool IsFinishEating ()

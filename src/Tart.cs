@@ -112,7 +112,8 @@ public class Tart : CakeBase
 
 		mEatParticle.transform.localPosition = new Vector3 (0, 265 + mEatHeightOffset);
 		mEatParticle.Play ();
-		mEatPanel.clipOffset = new Vector2 (mEatPanel.clipOffset.x, mEatHeightOffset);
+		if (mEatPanel != null)
+			mEatPanel.clipOffset = new Vector2 (mEatPanel.clipOffset.x, mEatHeightOffset);
 	}
 
 	public override bool IsFinishEating ()
