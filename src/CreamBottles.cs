@@ -405,7 +405,7 @@ public class CreamBottles : MonoBehaviour
             outSprite.transform.DORotate(new Vector3(0, 0, rotateAngle), 0.2f);
             outSprite.transform.DOScale(outSprite.transform.localScale * scale, 0.2f);
 
-            Vector3 dot1 = m_CurrentGraph.transform.GetChildByName("dot1").position;
+            Vector3 dot1 = m_CurrentGraph ? m_CurrentGraph.transform.GetChildByName("dot1").position : outSprite.transform.GetChildByName("drawPos").transform.position;
             Vector3 outSpriteDrawPos = outSprite.transform.GetChildByName("drawPos").transform.position;
             // The clone is rotated to 90 degrees and scaled by 1.1 while it moves, and the move is
             // built so that drawPos lands on dot1. movePos1 carries drawPos onto dot1.
