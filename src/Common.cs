@@ -173,7 +173,7 @@ public static class Common
         GameObject go;
         if (prefab != null)
         {
-            go = (GameObject)Object.Instantiate(prefab, parentTrans, false);
+            go = Object.Instantiate(prefab, parentTrans, false);
         }
         else
         {

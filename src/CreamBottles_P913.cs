@@ -212,7 +212,7 @@ public class CreamBottles_P913 : MonoBehaviour
 				{
 					// The digits in the bottle name choose the graph, so "icon_cream3" shows
 					// "draw3".
-					int graphIndex = ((UnityEngine.Object)go).name.GetNumberIntFromString();
+					int graphIndex = go.name.GetNumberIntFromString();
 					ShowGraph(graphIndex);
 					
 					ShowEndPointTips();
@@ -320,7 +320,7 @@ public class CreamBottles_P913 : MonoBehaviour
 									go.RemoveUserData("DragOutLeft");
 								});
 								GraphLargenFade( ()=> {
-									int graphIndex = ((UnityEngine.Object)go).name.GetNumberIntFromString();
+									int graphIndex = go.name.GetNumberIntFromString();
 									if (onDrawFinish != null)
 									{
 										onDrawFinish(graphIndex);
@@ -409,7 +409,7 @@ public class CreamBottles_P913 : MonoBehaviour
 		
 		if (m_GraphsParent)
 		{
-			int graphIndex = ((UnityEngine.Object)go).name.GetNumberIntFromString();
+			int graphIndex = go.name.GetNumberIntFromString();
 			ShowGraph(graphIndex);
 			
 			ShowEndPointTips();
@@ -607,7 +607,7 @@ public class CreamBottles_P913 : MonoBehaviour
 								original.RemoveUserData("DragOutLeft");
 							});
 		                    GraphLargenFade( ()=> {
-								int graphIndex = ((UnityEngine.Object)original).name.GetNumberIntFromString();
+								int graphIndex = original.name.GetNumberIntFromString();
 								if (onDrawFinish != null)
 								{
 									onDrawFinish(graphIndex);

@@ -317,7 +317,7 @@ public class P101DecoBoard : MonoBehaviour {
 					return;
 				}
 			}else{
-				GameObject priceGo = WJUtils.FindGameObjectByName(((Component)sender).gameObject,"price");
+				GameObject priceGo = WJUtils.FindGameObjectByName(sender.gameObject,"price");
 				UILabel priceLbl = WJUtils.FindGameObjectByName(priceGo,"num").GetComponent<UILabel>();
 				// The price is read back from the label InitBoard filled from HouseDecoTemplate.
 				int price = int.Parse(priceLbl.text);
