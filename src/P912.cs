@@ -68,18 +68,17 @@ public class P912 : MainStepBase
 
 	private void InitGameObjects()
 	{
-		GameObject[] scrollViewItems = m_ScrollViewItems;
-		foreach (GameObject gameObject in scrollViewItems)
+		foreach (GameObject item in m_ScrollViewItems)
 		{
-			EventListener_NGUI eventListener_NGUI = gameObject.GetComponent<EventListener_NGUI>();
-			if ((bool)eventListener_NGUI)
+			EventListener_NGUI listener = item.GetComponent<EventListener_NGUI>();
+			if (listener)
 			{
-				eventListener_NGUI.onTouchBegan += OnItemTouchBegan;
-				eventListener_NGUI.onTouchMoved += OnItemTouchMoved;
-				eventListener_NGUI.onTouchEnded += OnItemTouchEnded;
-				eventListener_NGUI.onClick += OnItemClick;
-				LockObject component = gameObject.GetComponent<LockObject>();
-				component.GetFreeKey = "912:mold:" + HfUtils.GetNumberIntFromString(gameObject.name);
+				listener.onTouchBegan += OnItemTouchBegan;
+				listener.onTouchMoved += OnItemTouchMoved;
+				listener.onTouchEnded += OnItemTouchEnded;
+				listener.onClick += OnItemClick;
+				LockObject lockObject = item.GetComponent<LockObject>();
+				lockObject.GetFreeKey = "912:mold:" + HfUtils.GetNumberIntFromString(item.name);
 			}
 		}
 		DataManagerShortcuts.SaveUserData(m_ScrollView.gameObject, "CanTouch", false);

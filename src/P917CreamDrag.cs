@@ -189,16 +189,16 @@ public class P917CreamDrag : UIDragDropItem
         localPosition.z = 0f;
         mTrans.localPosition = localPosition;
 
-        TweenPosition component = GetComponent<TweenPosition>();
-        if (component != null)
+        TweenPosition tp = GetComponent<TweenPosition>();
+        if (tp != null)
         {
-            component.enabled = false;
+            tp.enabled = false;
         }
 
-        SpringPosition component2 = GetComponent<SpringPosition>();
-        if (component2 != null)
+        SpringPosition sp = GetComponent<SpringPosition>();
+        if (sp != null)
         {
-            component2.enabled = false;
+            sp.enabled = false;
         }
 
         NGUITools.MarkParentAsChanged(gameObject);

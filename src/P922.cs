@@ -125,51 +125,51 @@ public class P922 : MainStepBase
 
 	private void ChangeCakeCream(int type)
 	{
-		Transform childByName = HfUtils.GetChildByName(m_Cake.transform, "cream");
-		childByName.gameObject.SetActive(true);
-		UISprite component = childByName.GetComponent<UISprite>();
+		Transform cream = HfUtils.GetChildByName(m_Cake.transform, "cream");
+		cream.gameObject.SetActive(true);
+		UISprite creamSp = cream.GetComponent<UISprite>();
 		// Type 3 gives "cream03"; width and height are then taken from the atlas so each cream
 		// keeps its own size.
-		component.spriteName = string.Format("cream{0:00}", type);
-		UISpriteData sprite = component.atlas.GetSprite(component.spriteName);
-		component.width = sprite.width;
-		component.height = sprite.height;
+		creamSp.spriteName = string.Format("cream{0:00}", type);
+		UISpriteData sprite = creamSp.atlas.GetSprite(creamSp.spriteName);
+		creamSp.width = sprite.width;
+		creamSp.height = sprite.height;
 		// The scale is saved only once, so repeated bounces always return to the first scale and
 		// never drift.
-		if (!DataManagerShortcuts.ContainsSavedLocalScale(childByName.gameObject))
+		if (!DataManagerShortcuts.ContainsSavedLocalScale(cream.gameObject))
 		{
-			DataManagerShortcuts.SaveCurrentLocalScale(childByName.gameObject);
+			DataManagerShortcuts.SaveCurrentLocalScale(cream.gameObject);
 		}
-		Vector3 savedLocalScale = DataManagerShortcuts.GetSavedLocalScale(childByName.gameObject);
+		Vector3 savedLocalScale = DataManagerShortcuts.GetSavedLocalScale(cream.gameObject);
 		Sequence s = DOTween.Sequence();
 		// A bounce that settles back to the saved scale: 1.2, 1, 1.1, 1, 1.05, 1 over 0.54 s.
-		s.Append(childByName.DOScale(savedLocalScale * 1.2f, 0.07f)).Append(childByName.DOScale(savedLocalScale * 1f, 0.1f)).Append(childByName.DOScale(savedLocalScale * 1.1f, 0.08f))
-			.Append(childByName.DOScale(savedLocalScale * 1f, 0.1f))
-			.Append(childByName.DOScale(savedLocalScale * 1.05f, 0.09f))
-			.Append(childByName.DOScale(savedLocalScale * 1f, 0.1f));
-		CandyUtils.ShowParticles("Particles/correctsmall", childByName.gameObject);
+		s.Append(cream.DOScale(savedLocalScale * 1.2f, 0.07f)).Append(cream.DOScale(savedLocalScale * 1f, 0.1f)).Append(cream.DOScale(savedLocalScale * 1.1f, 0.08f))
+			.Append(cream.DOScale(savedLocalScale * 1f, 0.1f))
+			.Append(cream.DOScale(savedLocalScale * 1.05f, 0.09f))
+			.Append(cream.DOScale(savedLocalScale * 1f, 0.1f));
+		CandyUtils.ShowParticles("Particles/correctsmall", cream.gameObject);
 		Common.PlaySoundEffect("P005:sfx_12");
 	}
 
 	private void ChangeCake()
 	{
-		Transform childByName = HfUtils.GetChildByName(m_Cake.transform, "cream");
+		Transform cream = HfUtils.GetChildByName(m_Cake.transform, "cream");
 		// The cream stays hidden until the next draw shows it.
-		childByName.gameObject.SetActive(false);
+		cream.gameObject.SetActive(false);
 		if (!isDebug)
 		{
-			Transform childByName2 = HfUtils.GetChildByName(m_Cake.transform, "cupB");
-			Transform childByName3 = HfUtils.GetChildByName(m_Cake.transform, "cupA");
-			Transform childByName4 = HfUtils.GetChildByName(m_Cake.transform, "cakeSolid");
-			childByName2.GetComponent<UISprite>().spriteName = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().p903_spriteNameList[m_CakeFinishedCount];
-			childByName3.GetComponent<UISprite>().spriteName = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().p903_spriteUpNameList[m_CakeFinishedCount];
-			childByName4.GetComponent<UISprite>().spriteName = string.Format("cakesolid{0}", Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().p901_colorFlourNo);
+			Transform cupB = HfUtils.GetChildByName(m_Cake.transform, "cupB");
+			Transform cupA = HfUtils.GetChildByName(m_Cake.transform, "cupA");
+			Transform cakeSolid = HfUtils.GetChildByName(m_Cake.transform, "cakeSolid");
+			cupB.GetComponent<UISprite>().spriteName = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().p903_spriteNameList[m_CakeFinishedCount];
+			cupA.GetComponent<UISprite>().spriteName = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().p903_spriteUpNameList[m_CakeFinishedCount];
+			cakeSolid.GetComponent<UISprite>().spriteName = string.Format("cakesolid{0}", Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().p901_colorFlourNo);
 		}
-		Transform childByName5 = HfUtils.GetChildByName(m_Cake.transform, "shadow");
-		UISprite component = childByName5.GetComponent<UISprite>();
-		int num = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().p903_shapeNoList[m_CakeFinishedCount];
-		component.spriteName = "shadow" + num;
-		NGUITools.MakePixelPerfect(childByName5);
+		Transform shadow = HfUtils.GetChildByName(m_Cake.transform, "shadow");
+		UISprite shadowSp = shadow.GetComponent<UISprite>();
+		int shapeNo = Singleton<GameManager>.Instance.GetCurrentMiniGameInfo().p903_shapeNoList[m_CakeFinishedCount];
+		shadowSp.spriteName = "shadow" + shapeNo;
+		NGUITools.MakePixelPerfect(shadow);
 	}
 
 	private void FinishedCallback()

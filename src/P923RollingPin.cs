@@ -71,15 +71,15 @@ public class P923RollingPin : MainStepBase
 		mPasteASp = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("pasteA1").GetComponent<UISprite>();
 		DataManagerShortcuts.SaveCurrentLocalScale(mPasteASp.gameObject);
 		mPasteACollider = mPasteASp.gameObject.GetComponent<BoxCollider2D>();
-		UISprite component = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("pasteA2").GetComponent<UISprite>();
+		UISprite pasteA2Sp = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("pasteA2").GetComponent<UISprite>();
 		mPasteASp.color = pasteColor[0];
-		component.color = pasteColor[1];
+		pasteA2Sp.color = pasteColor[1];
 		mPasteBSp = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("pasteB1").GetComponent<UISprite>();
 		DataManagerShortcuts.SaveCurrentLocalScale(mPasteBSp.gameObject);
 		mPasteBCollider = mPasteBSp.gameObject.GetComponent<BoxCollider2D>();
-		UISprite component2 = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("pasteB2").GetComponent<UISprite>();
+		UISprite pasteB2Sp = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("pasteB2").GetComponent<UISprite>();
 		mPasteBSp.color = pasteColor[0];
-		component2.color = pasteColor[1];
+		pasteB2Sp.color = pasteColor[1];
 		// The dough colliders take part in the overlap tests only while a drag is active.
 		mPasteACollider.enabled = false;
 		mPasteBCollider.enabled = false;
@@ -91,39 +91,38 @@ public class P923RollingPin : MainStepBase
 		mBoardCollider = mBoardGo.GetComponent<BoxCollider2D>();
 		mRollingpinGo = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("rollingpin");
 		mRollingpinSp = mRollingpinGo.GetComponent<UISprite>();
-		NGUIEventDelegate nGUIEventDelegate = mRollingpinGo.AddComponent<NGUIEventDelegate>();
-		nGUIEventDelegate.OnTouchBegin += RollingDelegate_OnTouchBegin;
-		nGUIEventDelegate.OnMoving += RollingDelegate_OnMoving;
-		nGUIEventDelegate.OnTouchEnd += RollingDelegate_OnTouchEnd;
+		NGUIEventDelegate pinDelegate = mRollingpinGo.AddComponent<NGUIEventDelegate>();
+		pinDelegate.OnTouchBegin += RollingDelegate_OnTouchBegin;
+		pinDelegate.OnMoving += RollingDelegate_OnMoving;
+		pinDelegate.OnTouchEnd += RollingDelegate_OnTouchEnd;
 		// The board gets the same handlers, so a drag may start on the board as well as on the
 		// pin.
-		NGUIEventDelegate nGUIEventDelegate2 = mBoardGo.AddComponent<NGUIEventDelegate>();
-		nGUIEventDelegate2.OnTouchBegin += RollingDelegate_OnTouchBegin;
-		nGUIEventDelegate2.OnMoving += RollingDelegate_OnMoving;
-		nGUIEventDelegate2.OnTouchEnd += RollingDelegate_OnTouchEnd;
+		NGUIEventDelegate boardDelegate = mBoardGo.AddComponent<NGUIEventDelegate>();
+		boardDelegate.OnTouchBegin += RollingDelegate_OnTouchBegin;
+		boardDelegate.OnMoving += RollingDelegate_OnMoving;
+		boardDelegate.OnTouchEnd += RollingDelegate_OnTouchEnd;
 		mRollingHintGo = mRollingpinGo.FindGameObjectByNameInAllChildren("rollingHint");
 		PlayRollingHintAni();
 	}
 
 	private void RollingDelegate_OnTouchBegin(NGUIEventDelegate sender)
 	{
-		Vector3 vector = UICamera.mainCamera.ScreenToWorldPoint(sender.PixelLastTouchPos);
-		tempStartTouchPos = vector;
+		Vector3 touchPos = UICamera.mainCamera.ScreenToWorldPoint(sender.PixelLastTouchPos);
+		tempStartTouchPos = touchPos;
 		mRollingpinGo.transform.DOKill();
-		Tweener obj = mRollingpinGo.transform.DOMove(vector, 0.1f);
-		obj.SetId("PinMoveAction");
+		mRollingpinGo.transform.DOMove(touchPos, 0.1f).SetId("PinMoveAction");
 		mPinMoveRadians = 0f;
 		mLastMoveDistance = 0f;
 		mLastPinMoveDistance = 0f;
-		Vector3 position = mBoardGo.transform.position;
+		Vector3 boardPos = mBoardGo.transform.position;
 		// Angle of the pin-to-board-centre direction, turned into the pin's z rotation so it lies
 		// across that line.
-		mPinMoveRadians = 0f - Mathf.Atan2(0f - vector.x + position.x, 0f - vector.y + position.y);
+		mPinMoveRadians = 0f - Mathf.Atan2(0f - touchPos.x + boardPos.x, 0f - touchPos.y + boardPos.y);
 		float z = Mathf.Rad2Deg * mPinMoveRadians;
 		Debug.Log("degree" + z);
 		// Unit vector of the same direction; moves are projected on it so the pin rolls only back
 		// and forth along it.
-		mDefaultPoint = new Vector3(0f - vector.x + position.x, 0f - vector.y + position.y);
+		mDefaultPoint = new Vector3(0f - touchPos.x + boardPos.x, 0f - touchPos.y + boardPos.y);
 		mDefaultPoint.Normalize();
 		mRollingpinGo.transform.DORotate(new Vector3(0f, 0f, z), 0.2f);
 		mPasteACollider.enabled = true;
@@ -134,32 +133,32 @@ public class P923RollingPin : MainStepBase
 
 	private void RollingDelegate_OnMoving(NGUIEventDelegate sender)
 	{
-		Vector3 vector = UICamera.mainCamera.ScreenToWorldPoint(sender.PixelTouchBeginPos);
-		Vector3 vector2 = UICamera.mainCamera.ScreenToWorldPoint(sender.PixelLastTouchPos);
+		Vector3 beginPos = UICamera.mainCamera.ScreenToWorldPoint(sender.PixelTouchBeginPos);
+		Vector3 lastPos = UICamera.mainCamera.ScreenToWorldPoint(sender.PixelLastTouchPos);
 		// Drags leaving the board are ignored and the pin stays where it was.
-		if (!mBoardCollider.OverlapPoint(vector2))
+		if (!mBoardCollider.OverlapPoint(lastPos))
 		{
 			return;
 		}
 		// Stops the 0.1 s snap from touch begin so it does not fight the direct placement.
 		DOTween.Kill("PinMoveAction");
-		Vector3 value = new Vector3(vector2.x - vector.x, vector2.y - vector.y);
-		Vector3 vector3 = Vector3.Project(value, mDefaultPoint);
-		mRollingpinGo.transform.position = vector + vector3;
+		Vector3 drag = new Vector3(lastPos.x - beginPos.x, lastPos.y - beginPos.y);
+		Vector3 alongAxis = Vector3.Project(drag, mDefaultPoint);
+		mRollingpinGo.transform.position = beginPos + alongAxis;
 		// Distance along the axis from where the touch began, not the total path length.
-		float num = Vector3.Distance(vector3, Vector3.zero);
-		if (mPasteACollider.OverlapPoint(vector2) || mPasteBCollider.OverlapPoint(vector2))
+		float moveDistance = Vector3.Distance(alongAxis, Vector3.zero);
+		if (mPasteACollider.OverlapPoint(lastPos) || mPasteBCollider.OverlapPoint(lastPos))
 		{
 			if (!Common.IsPlaySoundEffect("P006:sfx_04"))
 			{
 				Common.PlaySoundEffect("P006:sfx_04");
 			}
-			float num2 = Mathf.Abs(num - mLastMoveDistance);
+			float sinceLastStep = Mathf.Abs(moveDistance - mLastMoveDistance);
 			// A step needs a 0.0182 world-unit change since the last counted move, so holding
 			// still or jitter adds nothing.
-			if (num2 > 0.0182f)
+			if (sinceLastStep > 0.0182f)
 			{
-				mLastMoveDistance = num;
+				mLastMoveDistance = moveDistance;
 				mCurrentStep++;
 				SetPasteStatus();
 				// Touch and input are ended at once, so no later move can add steps past the end.
@@ -176,12 +175,12 @@ public class P923RollingPin : MainStepBase
 				}
 			}
 		}
-		float num3 = Mathf.Abs(num - mLastPinMoveDistance);
+		float sinceLastPinSprite = Mathf.Abs(moveDistance - mLastPinMoveDistance);
 		// A finer 0.0052 threshold cycles the pin sprites 1 to 4 to look like rolling, also off
 		// the dough.
-		if (num3 > 0.0052f)
+		if (sinceLastPinSprite > 0.0052f)
 		{
-			mLastPinMoveDistance = num;
+			mLastPinMoveDistance = moveDistance;
 			currentRollingSpNo = ((currentRollingSpNo < 4) ? (currentRollingSpNo + 1) : 1);
 			mRollingpinSp.spriteName = "rollingPin" + currentRollingSpNo;
 		}
@@ -197,35 +196,35 @@ public class P923RollingPin : MainStepBase
 	private void SetPasteStatus()
 	{
 		// Ratio 0 to 1; at 25 of 50 layer A is half transparent and scaled by 1.4.
-		float num2 = 1f * (float)mCurrentStep / (float)maxRollingStep;
-		mPasteASp.alpha = 1f - num2;
-		mPasteASp.transform.localScale = DataManagerShortcuts.GetSavedLocalScale(mPasteASp.gameObject) * (1f + 0.8f * num2);
+		float ratio = 1f * mCurrentStep / maxRollingStep;
+		mPasteASp.alpha = 1f - ratio;
+		mPasteASp.transform.localScale = DataManagerShortcuts.GetSavedLocalScale(mPasteASp.gameObject) * (1f + 0.8f * ratio);
 		// Layer B grows linearly from its saved scale to 1 on every axis when the ratio reaches 1.
-		float num3 = 1f - DataManagerShortcuts.GetSavedLocalScale(mPasteBSp.gameObject).x;
-		mPasteBSp.transform.localScale = DataManagerShortcuts.GetSavedLocalScale(mPasteBSp.gameObject) + num3 * num2 * Vector3.one;
+		float growB = 1f - DataManagerShortcuts.GetSavedLocalScale(mPasteBSp.gameObject).x;
+		mPasteBSp.transform.localScale = DataManagerShortcuts.GetSavedLocalScale(mPasteBSp.gameObject) + growB * ratio * Vector3.one;
 	}
 
 	private void PlayRollingHintAni(float delayTime = 3f)
 	{
 		UIWidget widget = mRollingHintGo.GetComponent<UIWidget>();
-		Vector3 position = mBoardGo.transform.position;
-		Vector3 position2 = mRollingpinGo.transform.position;
+		Vector3 boardPos = mBoardGo.transform.position;
+		Vector3 pinPos = mRollingpinGo.transform.position;
 		// Same angle as in touch begin, measured from the pin's current place.
-		mPinMoveRadians = 0f - Mathf.Atan2(0f - position2.x + position.x, 0f - position2.y + position.y);
-		float num = Mathf.Rad2Deg * mPinMoveRadians;
+		mPinMoveRadians = 0f - Mathf.Atan2(0f - pinPos.x + boardPos.x, 0f - pinPos.y + boardPos.y);
+		float degree = Mathf.Rad2Deg * mPinMoveRadians;
 		float z = mRollingpinGo.transform.eulerAngles.z;
-		float num2;
+		float difference;
 		// Wraps the difference to -180..180; near 180 means the pin faces the other way, so the
 		// hint is flipped.
-		for (num2 = num - z; num2 > 180f; num2 -= 360f)
+		for (difference = degree - z; difference > 180f; difference -= 360f)
 		{
 		}
-		while (num2 < -180f)
+		while (difference < -180f)
 		{
-			num2 += 360f;
+			difference += 360f;
 		}
-		num2 = Mathf.Abs(num2);
-		if (num2 > 170f)
+		difference = Mathf.Abs(difference);
+		if (difference > 170f)
 		{
 			mRollingHintGo.transform.localEulerAngles = new Vector3(0f, 0f, 180f);
 		}
@@ -266,9 +265,9 @@ public class P923RollingPin : MainStepBase
 	{
 		DOTween.Kill("preRollingHintAni");
 		DOTween.Kill("rollingHintAni");
-		UIWidget component = mRollingHintGo.GetComponent<UIWidget>();
-		component.alpha = 0f;
-		component.height = 186;
+		UIWidget widget = mRollingHintGo.GetComponent<UIWidget>();
+		widget.alpha = 0f;
+		widget.height = 186;
 	}
 
 	private void OnDrawGizmos()

@@ -7,8 +7,8 @@ public class P924Event : MonoBehaviour
 	/// </summary>
 	public void InjectInFinish()
 	{
-		GameObject gameObject = GameObject.Find("PBase");
-		P924Suction component = gameObject.GetComponent<P924Suction>();
-		component.PlaySuctionTip();
+		GameObject pbase = GameObject.Find("PBase");
+		P924Suction suction = pbase.GetComponent<P924Suction>();
+		suction.PlaySuctionTip();
 	}
 }

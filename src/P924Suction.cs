@@ -59,14 +59,14 @@ public class P924Suction : MainStepBase
 	private void Suction()
 	{
 		mIsSuction = true;
-		float num = 1f;
+		float duration = 1f;
 		Common.PlaySoundEffect("P005:sfx_07");
 		// Syringe rises 193 local units in the same second the fill goes to full.
-		mInjectGo.transform.DOLocalMoveY(mInjectGo.transform.localPosition.y + 193f, num);
+		mInjectGo.transform.DOLocalMoveY(mInjectGo.transform.localPosition.y + 193f, duration);
 		DOTween.To(() => mLiquidSp.fillAmount, delegate(float a)
 		{
 			mLiquidSp.fillAmount = a;
-		}, 1f, num).OnComplete(delegate
+		}, 1f, duration).OnComplete(delegate
 		{
 			float interval = PlayCorrectBigParticle();
 			GoToNextStepDelay(interval);
@@ -78,8 +78,8 @@ public class P924Suction : MainStepBase
 		// The finger tip shows only before the draw has started.
 		if (!mIsSuction)
 		{
-			GameObject gameObject = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("injectorLayer");
-			PlayFingerMoveTip(gameObject.transform.position, gameObject.transform.position + new Vector3(0f, 0.52f, 0f));
+			GameObject injectorLayer = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("injectorLayer");
+			PlayFingerMoveTip(injectorLayer.transform.position, injectorLayer.transform.position + new Vector3(0f, 0.52f, 0f));
 		}
 		else
 		{
@@ -95,22 +95,22 @@ public class P924Suction : MainStepBase
 		{
 			fingerMoveTipGo = Common.InstantiateDump("UI/Tip/FingerMoveTip", GameObject.Find("UI Root"));
 		}
-		FingerMoveTip component = fingerMoveTipGo.GetComponent<FingerMoveTip>();
-		component.startDelay = 3f;
-		component.tipCount = 2;
-		component.restartDelay = 3f;
-		component.repeatForver = true;
-		component.startPos = startPos;
-		component.endPos = endPos;
-		component.PlayFingerTip();
+		FingerMoveTip tip = fingerMoveTipGo.GetComponent<FingerMoveTip>();
+		tip.startDelay = 3f;
+		tip.tipCount = 2;
+		tip.restartDelay = 3f;
+		tip.repeatForver = true;
+		tip.startPos = startPos;
+		tip.endPos = endPos;
+		tip.PlayFingerTip();
 	}
 
 	private void StopFingerMoveTip()
 	{
 		if (fingerMoveTipGo != null)
 		{
-			FingerMoveTip component = fingerMoveTipGo.GetComponent<FingerMoveTip>();
-			component.StopFingerTip();
+			FingerMoveTip tip = fingerMoveTipGo.GetComponent<FingerMoveTip>();
+			tip.StopFingerTip();
 		}
 	}
 }

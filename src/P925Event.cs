@@ -8,22 +8,22 @@ public class P925Event : MonoBehaviour
 		// later.
 		for (int i = 1; i <= 8; i++)
 		{
-			GameObject gameObject = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("fruit" + i);
-			DataManagerShortcuts.SaveCurrentPosition(gameObject);
+			GameObject fruit = GameObject.Find("bgPanel").FindGameObjectByNameInAllChildren("fruit" + i);
+			DataManagerShortcuts.SaveCurrentPosition(fruit);
 		}
 		NpcWantLayer.ShowNpcWant();
-		GameObject gameObject2 = GameObject.Find("PBase");
-		P925Jam component = gameObject2.GetComponent<P925Jam>();
+		GameObject pbase = GameObject.Find("PBase");
+		P925Jam jam = pbase.GetComponent<P925Jam>();
 		// Touch is enabled only once the intro animation has finished.
-		component.SetSceneTouchEnable(true);
+		jam.SetSceneTouchEnable(true);
 	}
 
 	public void JamFinish()
 	{
-		GameObject gameObject = GameObject.Find("PBase");
-		P925Jam component = gameObject.GetComponent<P925Jam>();
-		float interval = component.PlayCorrectBigParticle();
-		component.GoToNextStepDelay(interval);
+		GameObject pbase = GameObject.Find("PBase");
+		P925Jam jam = pbase.GetComponent<P925Jam>();
+		float interval = jam.PlayCorrectBigParticle();
+		jam.GoToNextStepDelay(interval);
 		Common.StopSoundEffect("P006:sfx_10");
 		Common.StopSoundEffect("P006:sfx_13");
 	}
