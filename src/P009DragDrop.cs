@@ -175,9 +175,6 @@ public class P009DragDrop : UIDragDropItem
                 });
                 break;
             case P009Paster.P009Step.Particle:
-                NGUITools.Destroy(cloneGo);
-                p009Script.SetSceneTouchEnable(true);
-                break;
             default:
                 NGUITools.Destroy(cloneGo);
                 p009Script.SetSceneTouchEnable(true);
@@ -501,10 +498,6 @@ public class P009DragDrop : UIDragDropItem
                         Common.PlaySoundEffect("Common:putdown");
                         break;
                     case P009Paster.P009Step.Particle:
-                        NGUITools.Destroy(cloneObject);
-                        p009Script.SetSceneTouchEnable(true);
-                        
-                        break;
                     default:
                         NGUITools.Destroy(cloneObject);
                         p009Script.SetSceneTouchEnable(true);
