@@ -549,6 +549,12 @@ public class PowderBottles : MonoBehaviour
             }
             if (isOutCake)
             {
+                // Reparented before the info is recorded, as in CreatePowder, so the stored
+                // values are relative to m_TargetPowderLayer.
+                clonePowder.transform.parent = this.m_TargetPowderLayer.transform;
+                clonePowderSp.depth = this.m_TargetPowderLayer.GetComponent<UIWidget>().depth + 1;
+                clonePowderSp.ParentHasChanged();
+
                 this.m_PowderList.Add(clonePowder);
 
                 PowderInfo info = new PowderInfo();
@@ -560,8 +566,6 @@ public class PowderBottles : MonoBehaviour
 
                 this.m_PowderInfoList.Add(info);
 
-                // Cap check runs before this piece is reparented, so the oldest piece may fade
-                // while this one is still under the bottle's parent.
                 if (this.m_PowderList.Count > this.m_MaxPowderCount)
                 {
                     this.m_PowderInfoList.RemoveAt(0);
@@ -582,12 +586,6 @@ public class PowderBottles : MonoBehaviour
                     }
                     );
                 }
-
-                // Reparenting happens after the info was recorded, so the stored localPosition is
-                // relative to the old parent, not the powder layer.
-                clonePowder.transform.parent = this.m_TargetPowderLayer.transform;
-                clonePowderSp.depth = this.m_TargetPowderLayer.GetComponent<UIWidget>().depth + 1;
-                clonePowderSp.ParentHasChanged();
 
             }
             else

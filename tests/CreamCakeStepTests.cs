@@ -642,7 +642,7 @@ public class CreamCakeStepTests : EngineTest
         return atlas;
     }
 
-    static void RegisterPowderScene()
+    static void RegisterPowderScene(bool planform)
     {
         SceneManager.SceneTable["P001_Creamcake"] = () =>
         {
@@ -681,7 +681,7 @@ public class CreamCakeStepTests : EngineTest
                 bottle.GetComponent<UISprite>().atlas = powderAtlas;
                 Add(bottle, "bottleMouthPoint");
             }
-            powder.AddComponent<PowderBottles>();
+            powder.AddComponent<PowderBottles>().m_IsPlanform = planform;
             var deco = Add(root, "P909_DecoLayer");
             deco.SetActive(false);
             var bg = Add(null, "bgPanel");
@@ -702,10 +702,12 @@ public class CreamCakeStepTests : EngineTest
         EngineLoop.Run(1.5f);
     }
 
-    [Fact]
-    public void PowderShakenOverTheCakeStaysOnItIsKeptAndNextGoesOnToDecorating()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)] // planform bottles: one piece a burst, dropped just below the mouth
+    public void PowderShakenOverTheCakeStaysOnItIsKeptAndNextGoesOnToDecorating(bool planform)
     {
-        RegisterPowderScene();
+        RegisterPowderScene(planform);
         var info = NewGame(PageNumber.P001, PageNumber.P908);
         info.p901_colorFlourNo = 1;
         for (int i = 1; i <= 3; i++)
