@@ -76,8 +76,8 @@ public class SpineChangeSlot : MonoBehaviour {
     {
         Preload();
         var currentSkin = skeleton.Data.DefaultSkin;//默认皮肤
-        // The active skin is used when set; only a skeleton with no skin falls back to the data's
-        // default skin.
+        // The active skin is used when set; an attachment it lacks, or a skeleton with no skin,
+        // falls back to the data's default skin.
         var defaultSkin = skeleton.Skin ?? currentSkin;
         Slot slot = skeleton.FindSlot(slotName);
         if (slot == null)
@@ -85,7 +85,7 @@ public class SpineChangeSlot : MonoBehaviour {
             return;
         }
         var slotIndex = skeleton.FindSlotIndex(slotName);
-        var attachment = defaultSkin.GetAttachment(slotIndex, attachmentName);
+        var attachment = defaultSkin.GetAttachment(slotIndex, attachmentName) ?? currentSkin?.GetAttachment(slotIndex, attachmentName);
         // An unknown attachment name restores the slot's setup attachment rather than leaving the
         // previous one.
         if (attachment != null)

@@ -66,6 +66,8 @@ public class SideSceneTests : EngineTest
         SceneManager.LoadScene(Singleton<GameManager>.Instance.GetSceneName(PageNumber.P031));
         EngineLoop.Run(1.2f);
         Assert.Equal(1, PlayerPrefs.GetInt("candy_itemNo", -1)); // worn by default
+        // Under another skin, a piece that only the default skin holds is still worn.
+        GameObject.Find("bgPanel/candyLayer/candy").GetComponent<SkeletonAnimation>().skeleton.SetSkin("party");
 
         Click("bgPanel/item");
         EngineLoop.Run(0.2f);
